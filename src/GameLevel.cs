@@ -917,7 +917,7 @@ public class GameLevel : MonoBehaviour
 
         // The prize id is stored on the box in jerk_damage so it can be read back when the box is
         // collected.
-        _box.jerk_damage = (float)_prize;
+        _box.jerk_damage = _prize;
         
         System.Array _values = Enum.GetValues(typeof(PrizeBoxTypes));
         foreach (PrizeBoxTypes _box_type in _values)

@@ -66,11 +66,11 @@ public class IntroScene : MonoBehaviour {
 
 		if(scene2 != null) {
 			Camera _camera = FindObjectOfType<Camera>();
-			// Integer division: pixelWidth/pixelHeight truncates before dividing by 4/3, so
-			// 1920x1080 gives 1/1.333 = 0.75, not 1.33.
+			// pixelWidth and pixelHeight are floats, so this is the screen ratio over 4:3:
+			// 1920x1080 gives 1.78/1.333 = 1.33.
 			screen_ratio =  _camera.pixelWidth/_camera.pixelHeight/(4f/3);
 			// Adds the ratio to the existing x scale rather than multiplying, so a back scale of 1
-			// becomes 1.75 at 0.75.
+			// becomes 2.33 at 1.33.
 			_camera.transform.Find("back").localScale = _camera.transform.Find("back").localScale + new Vector3(screen_ratio , 1 , 1);
 		}
 		

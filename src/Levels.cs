@@ -99,7 +99,9 @@ public class Levels : MonoBehaviour
 
 	void Awake()
 	{
-		
+		Dictionary<string, object> level_data = parseLevel(((TextAsset)Resources.Load(levels_name[GameLevel.level])).bytes);
+		now_lev_stages = (List<LevelStageData>)level_data["stages"];
+		now_lev_skin = (GameObject)Resources.Load((string)level_data["level_skin"]);
 	}
 	
 	/// <summary>

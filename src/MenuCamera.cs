@@ -49,8 +49,8 @@ public class MenuCamera : MonoBehaviour {
 		
 		flash_light_scale = flash_light.transform.localScale; 
 		
-		// Integer division truncates the pixel ratio first; the buttons are then shifted
-		// horizontally by the resulting factor.
+		// The screen ratio over 4:3 (float pixel sizes, 1920x1080 gives 1.33); the buttons are
+		// then shifted horizontally by this factor.
 		float _screen_ratio =  
 			camera.pixelWidth/camera.pixelHeight/(4f/3);
 		

@@ -1330,7 +1330,7 @@ public class SpinePerson : MonoBehaviour
 	/// shield is removed first. The ticker also advances shield_cd. With _cd_test set, the shield
 	/// ends as soon as the cooldown is full.
 	/// </summary>
-	public void shieldON(float _shield_time, bool _visible, float _factor, bool _cd_test = false)
+	public void shieldON(float _shield_time, bool _visible = true, float _factor = 1, bool _cd_test = false)
 	{
 		if(shield_proceed != null)
 		{
@@ -3822,7 +3822,7 @@ public class SpinePerson : MonoBehaviour
 	/// Applies one hit and returns true if it killed the target. A negative _fight_power means
 	/// damage only, with no knock-back and no pain animation; periodic and combo damage use this.
 	/// </summary>
-	public static bool attackTo(SpinePerson _pers, float _fight_power, float _fight_damage, ParticleSystem _attack_effect, SpinePerson _who)
+	public static bool attackTo(SpinePerson _pers, float _fight_power, float _fight_damage, ParticleSystem _attack_effect = null, SpinePerson _who = null)
 	{
 		if(_fight_power >= 0)
 		{

@@ -1,0 +1,14 @@
+// Stand-in for the skeletal animation plug-in's Attachment (Spine): the base of what a skin puts in a slot.
+
+namespace Spine
+{
+	public abstract class Attachment
+	{
+		public string	Name;
+
+		protected Attachment(string name)
+		{
+			Name	= name;
+		}
+	}
+}

@@ -1,0 +1,145 @@
+// Stand-in for the game engine's ParticleSystem and Animator (UnityEngine): play time only. Particles
+// are not simulated; the animator's clips are replaced by events the host lists per animator.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	// Plays from the moment its object wakes (playOnAwake); a non-looping system is stopped once it
+	// has run its duration since Play or creation.
+	public class ParticleSystem : Component, IFrameTicker
+	{
+		public float duration = 5f;
+		public bool loop = true;
+		public bool enableEmission = true;
+		public bool playOnAwake = true;
+		public Color startColor = Color.white;
+		public float startSize = 1f;
+		public float startSpeed = 5f;
+		public float startLifetime = 5f;
+		public float playbackSpeed = 1f;
+		[System.NonSerialized]
+		private bool playing;
+		[System.NonSerialized]
+		private bool paused;
+		[System.NonSerialized]
+		private float elapsed;
+
+		public bool isPlaying { get { return playing; } }
+		public bool isPaused { get { return paused; } }
+		public bool isStopped { get { return !playing && !paused; } }
+		public float time { get { return elapsed; } }
+
+		private void Awake()
+		{
+			if(playOnAwake)
+			{
+				Play(false);
+			}
+		}
+
+		public void Play(bool withChildren = true)
+		{
+			foreach(ParticleSystem ps in Systems(withChildren))
+			{
+				if(!ps.playing && !ps.paused)
+				{
+					ps.elapsed = 0f;
+				}
+				ps.playing = true;
+				ps.paused = false;
+			}
+		}
+
+		public void Stop(bool withChildren = true)
+		{
+			foreach(ParticleSystem ps in Systems(withChildren))
+			{
+				ps.playing = false;
+				ps.paused = false;
+			}
+		}
+
+		public void Pause(bool withChildren = true)
+		{
+			foreach(ParticleSystem ps in Systems(withChildren))
+			{
+				if(ps.playing)
+				{
+					ps.playing = false;
+					ps.paused = true;
+				}
+			}
+		}
+
+		public void Clear(bool withChildren = true)
+		{
+		}
+
+		private IEnumerable<ParticleSystem> Systems(bool withChildren)
+		{
+			return withChildren ? (IEnumerable<ParticleSystem>)GetComponentsInChildren<ParticleSystem>(true) : new ParticleSystem[] { this };
+		}
+
+		void IFrameTicker.Tick()
+		{
+			if(!playing)
+			{
+				return;
+			}
+			elapsed += Time.deltaTime * playbackSpeed;
+			if(!loop && elapsed >= duration)
+			{
+				playing = false;
+			}
+		}
+	}
+
+	// Its time advances by Time.deltaTime * speed; each host event (EngineHost.AddAnimatorEvent) is
+	// sent once, by SendMessage to the animator's object, in the frame its time is reached.
+	public class Animator : Behaviour, IFrameTicker
+	{
+		public float speed = 1f;
+		[System.NonSerialized]
+		internal float playTime;
+		[System.NonSerialized]
+		internal List<AnimatorEvent> events = new List<AnimatorEvent>();
+
+		internal sealed class AnimatorEvent
+		{
+			public float time;
+			public string method;
+			public object arg;
+			public bool fired;
+		}
+
+		void IFrameTicker.Tick()
+		{
+			playTime += Time.deltaTime * speed;
+			List<AnimatorEvent> due = new List<AnimatorEvent>();
+			foreach(AnimatorEvent e in events)
+			{
+				if(!e.fired && playTime >= e.time)
+				{
+					due.Add(e);
+				}
+			}
+			due.Sort(delegate(AnimatorEvent a, AnimatorEvent b) { return a.time.CompareTo(b.time); });
+			foreach(AnimatorEvent e in due)
+			{
+				e.fired = true;
+				if(destroyed || !gameObject.activeInHierarchy)
+				{
+					return;
+				}
+				if(e.arg == null)
+				{
+					gameObject.SendMessage(e.method, SendMessageOptions.DontRequireReceiver);
+				}
+				else
+				{
+					gameObject.SendMessage(e.method, e.arg, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
+	}
+}
