@@ -105,9 +105,10 @@ namespace Host
 			reset.SendMessage("xOnTouchBegan", new TouchData(0));
 			Say("testRestart reset_game: options window open {0}", MenuCamera.optWindow != null);
 
-			// LightSprite: two lights half their widths apart dim each other.
+			// LightSprite: two 256-wide lights 0.6 apart (they reach 2 units) dim each other; a neighbour at
+			// most halves a light.
 			LightSprite a = Light("light_a", 0f);
-			LightSprite b = Light("light_b", 1f);
+			LightSprite b = Light("light_b", 0.6f);
 			EngineHost.Step();
 			LightSprite.testOverlay();
 			Say("LightSprite overlap: attenuation {0:0.00} and {1:0.00}, tint {2}", a.attenuation, b.attenuation, a.sprites[0].color);
@@ -120,13 +121,25 @@ namespace Host
 			XScaleModifayer xs = wide.AddComponent<XScaleModifayer>();
 			xs.calulateStartOnly = true;
 			Say("XScaleModifayer 10% of {0} px: scale x {1:0.000}, width {2:0.0} px", Screen.width, wide.transform.localScale.x, PreviewScreenUtil.getObjectBounds(wide).width);
+			// With scaleDownOnly (set before it wakes) a narrower object keeps its size.
+			GameObject narrow = new GameObject("narrow");
+			narrow.SetActive(false);
+			EngineHost.SetRendererSize(narrow.AddComponent<MeshRenderer>(), new Vector2(0.5f, 1f));
+			narrow.AddComponent<XScaleModifayer>().scaleDownOnly = true;
+			narrow.SetActive(true);
+			Say("XScaleModifayer scaleDownOnly on {0:0.0} px: scale x {1:0.000}", PreviewScreenUtil.getObjectBounds(narrow).width, narrow.transform.localScale.x);
 
-			// ScreenPlacementExtension: puts objects at screen corners through the main camera.
+			// ScreenPlacementExtension: puts objects at each screen position through the main camera.
 			GameObject corner = new GameObject("corner");
 			corner.ScreenPlacement(ScreenPosition.UpperLeft);
 			Vector3 ul = corner.transform.position;
-			corner.transform.ScreenPlacement(ScreenPosition.LowerRight, new Vector2(64f, 36f));
-			Say("ScreenPlacement upper left ({0:0.00}, {1:0.00}), lower right less (64, 36) px ({2:0.00}, {3:0.00})", ul.x, ul.y, corner.transform.position.x, corner.transform.position.y);
+			List<string> spots = new List<string>();
+			for(ScreenPosition p = ScreenPosition.UpperLeft; p <= ScreenPosition.LowerRight; p++)
+			{
+				corner.transform.ScreenPlacement(p, new Vector2(64f, 36f));
+				spots.Add(string.Format(CultureInfo.InvariantCulture, "{0} ({1:0.00}, {2:0.00})", p, corner.transform.position.x, corner.transform.position.y));
+			}
+			Say("ScreenPlacement upper left ({0:0.00}, {1:0.00}); with (64, 36) px: {2}", ul.x, ul.y, string.Join(", ", spots));
 			return sb.ToString();
 		}
 

@@ -45,7 +45,8 @@ namespace Host
 			clips = new Dictionary<string, AudioClip>();
 			string[] names = { "menu", "calm0", "calm1", "battle2", "battle3", "end_battle", "theme", "outro_theme", "wind", "swing", "hit", "step",
 				"thunder", "prize", "win", "loss", "spawn", "fireball", "button", "magic", "shield" };
-			float[] lengths = { 24f, 12f, 12f, 10f, 10f, 3f, 14f, 14f, 5f, 0.4f, 0.3f, 0.2f, 1.2f, 1.5f, 2f, 2f, 0.6f, 0.8f, 0.2f, 1f, 0.5f };
+			// The four level clips run in parallel (LevelMusic switches at the same offset): one length.
+			float[] lengths = { 24f, 16f, 16f, 16f, 16f, 3f, 14f, 14f, 5f, 0.4f, 0.3f, 0.2f, 1.2f, 1.5f, 2f, 2f, 0.6f, 0.8f, 0.2f, 1f, 0.5f };
 			for(int i = 0; i < names.Length; i++)
 			{
 				clips[names[i]] = EngineHost.MakeClip(names[i], lengths[i]);

@@ -367,9 +367,10 @@ namespace Host
 			sb.Append("\npersons:");
 			foreach(SpinePerson p in UnityEngine.Object.FindObjectsOfType<SpinePerson>())
 			{
-				sb.AppendFormat(CultureInfo.InvariantCulture, "\n  {0} logic {1} group {2} state {3}{4} hp {5:0.#}/{6:0.#} x {7:0.00}",
+				Spine.Animation anim = p.spine_anim != null && p.spine_anim.state != null ? p.spine_anim.state.CurrentAnimation(0) : null;
+				sb.AppendFormat(CultureInfo.InvariantCulture, "\n  {0} logic {1} group {2} state {3}{4} hp {5:0.#}/{6:0.#} x {7:0.00} anim {8}",
 					Path(p.gameObject), p.logic_type, p.game_group, p.anim_state == string.Empty ? "-" : p.anim_state, p.dead ? " dead" : string.Empty,
-					p.health, p.max_health, p.transform.position.x);
+					p.health, p.max_health, p.transform.position.x, anim == null ? "-" : anim.Name);
 			}
 			sb.Append("\ntexts: " + string.Join("; ", texts));
 			sb.Append("\nsounds: " + (sounds.Count == 0 ? "none" : string.Join("; ", sounds)));

@@ -72,7 +72,8 @@ namespace Host
 			MenuCamera menu = cam_go.AddComponent<MenuCamera>();
 			GameObject title = Child(cam_go, "TitleCamera", 0f, 0f, 5f);
 			GameAssets.Button<BuyButton>(title, "MenuPlay", 2.2f, -1f, 2f, 1f);
-			GameAssets.Button<testRestart>(title, "show_opt", 4.2f, 2.8f, 0.8f, 0.8f);
+			// In front of the windows (z -7), so show_opt closes the options window it opened.
+			GameAssets.Button<testRestart>(title, "show_opt", 4.2f, 2.8f, 0.8f, 0.8f).transform.localPosition = new Vector3(4.2f, 2.8f, -3f);
 			menu.flash_light = Child(cam_go, "flash_light", -2f, 1f, 9f);
 			GameAssets.Sprite(menu.flash_light, 3f, 3f);
 			menu.ativate1 = Child(cam_go, "greeting", -0.5f, 0.8f, 6f);

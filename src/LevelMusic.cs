@@ -242,10 +242,10 @@ public class LevelMusic : MonoBehaviour {
 				if(_offset>0) _end_track.setTimePosition(_offset);
 			}
 			
-			playMusic(next_clip, _offset, ref_volume.Value);
+			playMusic(next_clip, _offset);
 		}
 		else {
-			playMusic(next_clip, _offset, ref_volume.Value);
+			playMusic(next_clip, _offset);
 		}
 		
 	}

@@ -146,7 +146,7 @@ public class LightSprite : MonoBehaviour
 				{
 					float distance_test = Vector3.Distance(me.transform.position, base_light.transform.position);
 					// The width sum is divided as integers, so 256 + 256 gives 2. Dividing by the
-					// neighbour's attenuation lets dimmed neighbours reach further.
+					// neighbour's attenuation lets dimmed neighbours reach less far.
 					distance_test = distance_test / ((me.width + base_light.width) / 200) / base_light.attenuation;
 					if(distance_test < 1.0f)
 					{

@@ -1,4 +1,4 @@
-// Stand-in for the social sharing plug-in's SPFacebook: no network; init, login and post succeed at once as for a signed-in account.
+// Stand-in for the social sharing plug-in's SPFacebook: no network; init, login and post succeed at once as for a signed-in account (only a test may make the next post a cancelled dialog).
 using UnityEngine;
 
 public class SPFacebook : SocialEventDispatcher
@@ -25,7 +25,17 @@ public class SPFacebook : SocialEventDispatcher
 
 	public void Post(string toId, string link, string linkName, string linkCaption, string linkDescription, string picture, string actionName, string actionLink, string reference)
 	{
-		dispatch("post_succeeded", new FBResult("{\"id\":\"post_1\"}"));
+		bool cancelled	= cancelNextPost;
+		cancelNextPost	= false;
+		dispatch("post_succeeded", new FBResult(cancelled ? "{\"cancelled\":true}" : "{\"id\":\"post_1\"}"));
+	}
+
+	private bool	cancelNextPost;
+
+	/// <summary>TEST ONLY: the next Post answers as a share dialog the user cancelled.</summary>
+	public void CancelNextPostForTest()
+	{
+		cancelNextPost	= true;
 	}
 
 	public void PostImage(string caption, Texture2D image)

@@ -40,6 +40,12 @@ namespace Spine
 			}
 		}
 
+		/// <summary>The animation now on the track, or null (the host shows it).</summary>
+		public Animation CurrentAnimation(int trackIndex)
+		{
+			return trackIndex < tracks.Count && tracks[trackIndex] != null ? tracks[trackIndex].animation : null;
+		}
+
 		public void Update(float delta)
 		{
 			for(int i=0;i<tracks.Count;i++)

@@ -76,6 +76,7 @@ namespace UnityEngine
 		{
 			ScriptableObject o = (ScriptableObject)Activator.CreateInstance(type, true);
 			o.name = string.Empty;
+			Runtime.scriptables.Add(o);
 			Runtime.Call(o, "Awake");
 			Runtime.Call(o, "OnEnable");
 			return o;

@@ -14,11 +14,12 @@ namespace UnityEngine
 		public static string PersistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "engine_persistent");
 
 		// Destroys every object at once and forgets scenes, resources, animator events, the log callback
-		// and input; time back to 0, timeScale 1, AudioListener.pause false. Until LoadScene or Step the
+		// and input; time back to 0, frame step 1/60, timeScale 1, AudioListener.pause false. Until LoadScene or Step the
 		// engine is stopped again: objects made meanwhile get Awake/OnEnable then.
 		public static void Reset()
 		{
 			Application.logCallback = null;
+			FixedStep = 1f / 60f;
 			Runtime.Clear();
 			Resources.Reset();
 			Time.Reset();

@@ -305,7 +305,8 @@ namespace UnityEngine
 	}
 
 	// Text is measured, not drawn: one em is characterSize * (fontSize, or 16 when 0) / 10 world units;
-	// every character (space included) advances half an em, every line is lineSpacing ems high.
+	// every character (space included) advances half an em, but spaces draw nothing, so those ending a
+	// line do not widen it; every line is lineSpacing ems high.
 	// A trailing newline starts one more (empty) line.
 	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component
@@ -339,7 +340,7 @@ namespace UnityEngine
 			int longest = 0;
 			foreach(string line in lines)
 			{
-				longest = Math.Max(longest, line.Length);
+				longest = Math.Max(longest, line.TrimEnd(' ').Length);
 			}
 			float w = longest * em * 0.5f;
 			float h = lines.Length * em * lineSpacing;

@@ -18,6 +18,8 @@ namespace UnityEngine
 		private static long serialCounter;
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Component> components = new List<Component>();
+		// ScriptableObjects made by CreateInstance; Reset destroys them with the rest.
+		internal static List<Object> scriptables = new List<Object>();
 		private static List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		private static List<Routine> routines = new List<Routine>();
 		private static Dictionary<KeyValuePair<Type, string>, MethodInfo[]> methodCache = new Dictionary<KeyValuePair<Type, string>, MethodInfo[]>();
@@ -70,6 +72,11 @@ namespace UnityEngine
 			{
 				c.destroyed = true;
 			}
+			foreach(Object o in scriptables)
+			{
+				o.destroyed = true;
+			}
+			scriptables.Clear();
 			objects.Clear();
 			components.Clear();
 			pendingDestroys.Clear();

@@ -383,11 +383,10 @@ namespace Syletix.Text
 				}
 				if(_scrollLine > _maxScrollLine) {
 					_scrollLine = _maxScrollLine;
-				} else {
-					string[] temp = new string[n];
-					System.Array.Copy(process, _scrollLine, temp, 0, n);
-					_displayed_text = string.Join("\n", temp);
 				}
+				string[] temp = new string[n];
+				System.Array.Copy(process, _scrollLine, temp, 0, n);
+				_displayed_text = string.Join("\n", temp);
 				mTextMesh.text = _displayed_text;
 			} else {
 				// Everything fits: show all of it and drop the newline wrapLine appended.
@@ -395,7 +394,7 @@ namespace Syletix.Text
 				_maxScrollLine = 0;
 				_scrollLine = 0;
 				if(_displayed_text.EndsWith("\n")) {
-					mTextMesh.text = _displayed_text.Substring(0, _displayed_text.Length - 1);
+					mTextMesh.text = _displayed_text = _displayed_text.Substring(0, _displayed_text.Length - 1);
 				}
 				_numLines = mTextMesh.text.Split('\n').Length;
 			}
