@@ -84,6 +84,7 @@ public class BuyButton : MonoBehaviour {
 		case "home":
 			TimePause.setPauseOFF("pause_button");
 			TimePause.setPause(false, "showBuyWindow", false);
+			FindObjectOfType<LevelMusic>().toMenu();
 			BgCycler.toMainMenu();
 			break;
 		case "buy30":

@@ -168,6 +168,9 @@ public class ProgressTests
 		GameLevel.showLevelDone();
 		Play.Do("frames 2");
 		Assert.Contains("game_level -> main_menu", Play.Do("tap home"));
+		// Home cross-fades the level music into the menu clip.
+		Play.Do("seconds 4");
+		Assert.Contains("sounds: menu (loop)", Play.Do("show"));
 	}
 
 	[Fact]
