@@ -5,13 +5,11 @@ public class CEvent
 	public int		id;
 	public string	name;
 	public object	data;
-	public object	dispatcher;
 
 	public CEvent(int id, string name, object data, object dispatcher)
 	{
 		this.id			= id;
 		this.name		= name;
 		this.data		= data;
-		this.dispatcher	= dispatcher;
 	}
 }

@@ -4,11 +4,5 @@ namespace Spine
 {
 	public abstract class Attachment
 	{
-		public string	Name;
-
-		protected Attachment(string name)
-		{
-			Name	= name;
-		}
 	}
 }

@@ -28,7 +28,7 @@ namespace Spine
 		public float	RegionOriginalHeight;
 		public object	RendererObject;
 
-		public RegionAttachment(string name) : base(name)
+		public RegionAttachment(string name)
 		{
 		}
 

@@ -7,8 +7,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error = 0,
-		Assert = 1,
-		Warning = 2,
 		Log = 3,
 		Exception = 4
 	}
@@ -22,9 +20,7 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = string.Empty;
 		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
-		public static int levelCount { get { return Runtime.sceneOrder.Count; } }
 
 		// One callback at a time; registering replaces the previous one.
 		public static void RegisterLogCallback(LogCallback handler)
@@ -53,10 +49,6 @@ namespace UnityEngine
 			Runtime.pendingLevel = Runtime.sceneOrder[index];
 		}
 
-		public static void Quit()
-		{
-		}
-
 		internal static void Log(string message, string stackTrace, LogType type)
 		{
 			LogCallback cb = logCallback;
@@ -75,29 +67,9 @@ namespace UnityEngine
 			Application.Log(Text(message), Environment.StackTrace, LogType.Log);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
-		public static void LogWarning(object message)
-		{
-			Application.Log(Text(message), Environment.StackTrace, LogType.Warning);
-		}
-
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
-		}
-
 		public static void LogError(object message)
 		{
 			Application.Log(Text(message), Environment.StackTrace, LogType.Error);
-		}
-
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
 		}
 
 		// Exceptions thrown by scripts in engine calls land here (the frame goes on); they are also

@@ -67,7 +67,6 @@ namespace UnityEngine
 		internal byte[] m_Bytes = new byte[0];
 
 		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
-		public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
 	}
 
 	public class ScriptableObject : Object

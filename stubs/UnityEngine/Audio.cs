@@ -24,11 +24,8 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		[System.NonSerialized]
 		private bool playing;
-		[System.NonSerialized]
-		private bool paused;
 		[System.NonSerialized]
 		private float position;
 
@@ -47,37 +44,17 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if(playing || paused)
+			if(playing)
 			{
 				position = 0f;
 			}
 			playing = true;
-			paused = false;
 		}
 
 		public void Stop()
 		{
 			playing = false;
-			paused = false;
 			position = 0f;
-		}
-
-		public void Pause()
-		{
-			if(playing)
-			{
-				playing = false;
-				paused = true;
-			}
-		}
-
-		public void UnPause()
-		{
-			if(paused)
-			{
-				paused = false;
-				playing = true;
-			}
 		}
 
 		void IFrameTicker.Tick()

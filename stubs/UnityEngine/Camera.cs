@@ -16,9 +16,6 @@ namespace UnityEngine
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public Color backgroundColor = Color.black;
 
 		public float pixelWidth { get { return Screen.w; } }
 		public float pixelHeight { get { return Screen.h; } }
@@ -75,11 +72,6 @@ namespace UnityEngine
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
 			float hx = orthographicSize * aspect;
 			return new Vector3((local.x / hx + 1f) / 2f * pixelWidth, (local.y / orthographicSize + 1f) / 2f * pixelHeight, local.z);
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 p)
-		{
-			return ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z));
 		}
 
 		public Ray ScreenPointToRay(Vector3 p)

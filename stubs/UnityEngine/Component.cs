@@ -35,17 +35,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get { return owner.tag; }
-			set { owner.tag = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return owner.CompareTag(tag);
-		}
-
 		// Components without an enabled switch count as enabled.
 		internal virtual bool IsOn { get { return true; } }
 
@@ -59,21 +48,6 @@ namespace UnityEngine
 			return owner.GetComponent(type);
 		}
 
-		public T[] GetComponents<T>()
-		{
-			return owner.GetComponents<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return owner.GetComponents(type);
-		}
-
-		public T GetComponentInChildren<T>()
-		{
-			return owner.GetComponentInChildren<T>();
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return owner.GetComponentsInChildren<T>(includeInactive);
@@ -84,26 +58,8 @@ namespace UnityEngine
 			owner.SendMessage(methodName);
 		}
 
-		public void SendMessage(string methodName, object value)
-		{
-			owner.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, value, options);
-		}
-
 		public Renderer renderer { get { return owner.renderer; } }
 		public Camera camera { get { return owner.camera; } }
-		public Collider collider { get { return owner.collider; } }
-		public Collider2D collider2D { get { return owner.collider2D; } }
-		public ParticleSystem particleSystem { get { return owner.particleSystem; } }
 		public AudioSource audio { get { return owner.audio; } }
 	}
 
@@ -137,10 +93,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	public class YieldInstruction

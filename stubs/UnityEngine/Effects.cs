@@ -12,22 +12,13 @@ namespace UnityEngine
 		public bool loop = true;
 		public bool enableEmission = true;
 		public bool playOnAwake = true;
-		public Color startColor = Color.white;
-		public float startSize = 1f;
-		public float startSpeed = 5f;
-		public float startLifetime = 5f;
 		public float playbackSpeed = 1f;
 		[System.NonSerialized]
 		private bool playing;
 		[System.NonSerialized]
-		private bool paused;
-		[System.NonSerialized]
 		private float elapsed;
 
-		public bool isPlaying { get { return playing; } }
-		public bool isPaused { get { return paused; } }
-		public bool isStopped { get { return !playing && !paused; } }
-		public float time { get { return elapsed; } }
+		public bool isStopped { get { return !playing; } }
 
 		private void Awake()
 		{
@@ -41,38 +32,12 @@ namespace UnityEngine
 		{
 			foreach(ParticleSystem ps in Systems(withChildren))
 			{
-				if(!ps.playing && !ps.paused)
+				if(!ps.playing)
 				{
 					ps.elapsed = 0f;
 				}
 				ps.playing = true;
-				ps.paused = false;
 			}
-		}
-
-		public void Stop(bool withChildren = true)
-		{
-			foreach(ParticleSystem ps in Systems(withChildren))
-			{
-				ps.playing = false;
-				ps.paused = false;
-			}
-		}
-
-		public void Pause(bool withChildren = true)
-		{
-			foreach(ParticleSystem ps in Systems(withChildren))
-			{
-				if(ps.playing)
-				{
-					ps.playing = false;
-					ps.paused = true;
-				}
-			}
-		}
-
-		public void Clear(bool withChildren = true)
-		{
 		}
 
 		private IEnumerable<ParticleSystem> Systems(bool withChildren)

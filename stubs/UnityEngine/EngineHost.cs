@@ -79,7 +79,6 @@ namespace UnityEngine
 			t.m_Position = position;
 			t.m_Phase = phase;
 			t.m_PositionDelta = deltaPosition;
-			t.m_TapCount = 1;
 			return t;
 		}
 

@@ -20,10 +20,6 @@ namespace UnityEngine
 		private Transform cachedTransform;
 		private string tagName = "Untagged";
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -49,11 +45,6 @@ namespace UnityEngine
 		{
 			get { return tagName; }
 			set { tagName = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return tagName == tag;
 		}
 
 		public bool activeSelf { get { return activeFlag; } }
@@ -126,42 +117,6 @@ namespace UnityEngine
 				}
 			}
 			return list.ToArray();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach(Component c in components)
-			{
-				if(!c.destroyed && type.IsInstanceOfType(c))
-				{
-					list.Add(c);
-				}
-			}
-			return list.ToArray();
-		}
-
-		// Searches this object, then its children depth first; only active objects.
-		public T GetComponentInChildren<T>()
-		{
-			if(!activeInHierarchy)
-			{
-				return default(T);
-			}
-			T mine = GetComponent<T>();
-			if(mine != null)
-			{
-				return mine;
-			}
-			foreach(Transform child in cachedTransform.childList)
-			{
-				T found = child.gameObject.GetComponentInChildren<T>();
-				if(found != null)
-				{
-					return found;
-				}
-			}
-			return default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -240,7 +195,6 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }

@@ -17,13 +17,11 @@ namespace UnityEngine
 		internal Vector2 m_Position;
 		internal Vector2 m_PositionDelta;
 		internal TouchPhase m_Phase;
-		internal int m_TapCount;
 
 		public int fingerId { get { return m_FingerId; } }
 		public Vector2 position { get { return m_Position; } }
 		public Vector2 deltaPosition { get { return m_PositionDelta; } }
 		public TouchPhase phase { get { return m_Phase; } }
-		public int tapCount { get { return m_TapCount; } }
 		public float deltaTime { get { return Time.unscaledDeltaTime; } }
 	}
 
@@ -37,9 +35,7 @@ namespace UnityEngine
 		private static Vector3 nextMousePosition;
 
 		public static int touchCount { get { return current.Length; } }
-		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static Vector3 mousePosition { get; private set; }
-		public static bool multiTouchEnabled { get; set; } = true;
 
 		public static Touch GetTouch(int index)
 		{

@@ -24,11 +24,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID()
-		{
-			return (int)serial;
-		}
-
 		// A destroyed object (or a missing one) is null and false.
 		public static implicit operator bool(Object o)
 		{
@@ -64,11 +59,6 @@ namespace UnityEngine
 			return serial.GetHashCode();
 		}
 
-		public override string ToString()
-		{
-			return name + " (" + GetType().FullName + ")";
-		}
-
 		internal static bool IsNull(Object o)
 		{
 			return ReferenceEquals(o, null) || o.destroyed;
@@ -93,11 +83,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj)
 		{
 			Runtime.ScheduleDestroy(obj, 0f);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			Runtime.DestroyNow(obj);
 		}
 
 		// Assets may be destroyed too here; the flag changes nothing.
@@ -133,11 +118,6 @@ namespace UnityEngine
 			return FindObjectOfType(typeof(T)) as T;
 		}
 
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(Runtime.FindActive(type)).ToArray();
-		}
-
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> list = new List<T>();
@@ -151,7 +131,6 @@ namespace UnityEngine
 
 	public enum HideFlags
 	{
-		None = 0,
-		HideAndDontSave = 61
+		None = 0
 	}
 }

@@ -73,12 +73,8 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		internal Collider m_Collider;
-		internal Vector3 m_Point;
 		internal float m_Distance;
 
-		public Collider collider { get { return m_Collider; } }
-		public Vector3 point { get { return m_Point; } }
-		public float distance { get { return m_Distance; } }
 		public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
 	}
 
@@ -108,16 +104,9 @@ namespace UnityEngine
 					found = true;
 					hitInfo.m_Collider = box;
 					hitInfo.m_Distance = near;
-					hitInfo.m_Point = ray.origin + ray.direction * near;
 				}
 			}
 			return found;
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity)
-		{
-			RaycastHit hit;
-			return Raycast(ray, out hit, maxDistance);
 		}
 
 		private static bool Slab(float o, float d, float c, float size, ref float near, ref float far)

@@ -17,9 +17,6 @@ namespace UnityEngine
 		[NonSerialized]
 		private bool ownMaterial;
 
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
-
 		// The first read gives this renderer its own copy of the shared material.
 		public Material material
 		{
@@ -47,18 +44,6 @@ namespace UnityEngine
 				m_Material = value;
 				ownMaterial = false;
 			}
-		}
-
-		public Material[] materials
-		{
-			get { return new Material[] { material }; }
-			set { material = value != null && value.Length > 0 ? value[0] : null; }
-		}
-
-		public Material[] sharedMaterials
-		{
-			get { return m_Material == null ? new Material[0] : new Material[] { m_Material }; }
-			set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
 		}
 
 		// The size before scale: the sprite's, the text's, or the one the host gave.
@@ -125,7 +110,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 
 		internal override bool LocalBox(out Vector3 center, out Vector3 size)
 		{
@@ -144,7 +128,6 @@ namespace UnityEngine
 		internal Bounds m_Bounds;
 
 		public Bounds bounds { get { return m_Bounds; } }
-		public Rect rect { get { return new Rect(0f, 0f, m_Bounds.size.x * 100f, m_Bounds.size.y * 100f); } }
 	}
 
 	public class Shader : Object
@@ -190,18 +173,6 @@ namespace UnityEngine
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
-		}
-
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		public float GetFloat(string propertyName)
 		{
 			float v;
@@ -211,13 +182,6 @@ namespace UnityEngine
 		public void SetFloat(string propertyName, float value)
 		{
 			floats[propertyName] = value;
-		}
-
-		// An unset colour reads as white, the engine's default for _Color.
-		public Color GetColor(string propertyName)
-		{
-			Color c;
-			return colors.TryGetValue(propertyName, out c) ? c : Color.white;
 		}
 
 		public void SetColor(string propertyName, Color value)
@@ -234,11 +198,6 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture value)
 		{
 			textures[propertyName] = value;
-		}
-
-		public bool HasProperty(string propertyName)
-		{
-			return floats.ContainsKey(propertyName) || colors.ContainsKey(propertyName) || textures.ContainsKey(propertyName);
 		}
 	}
 
@@ -291,17 +250,12 @@ namespace UnityEngine
 
 	public enum TextAlignment
 	{
-		Left = 0,
-		Center = 1,
-		Right = 2
+		Left = 0
 	}
 
 	public enum FontStyle
 	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
+		Normal = 0
 	}
 
 	// Text is measured, not drawn: one em is characterSize * (fontSize, or 16 when 0) / 10 world units;

@@ -125,12 +125,9 @@ namespace UnityEngine
 			}
 			foreach(RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach(Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				if(req.m_Type0 != null && go.GetComponent(req.m_Type0) == null)
 				{
-					if(t != null && go.GetComponent(t) == null)
-					{
-						AddComponent(go, t);
-					}
+					AddComponent(go, req.m_Type0);
 				}
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get { return (float)gameTime; } }
 		public static float realtimeSinceStartup { get { return (float)realTime; } }
-		public static int frameCount { get { return Runtime.frameCount; } }
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		// FixedUpdate runs once per this much game time.
 		public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -1,17 +1,15 @@
 // Stand-in for the game engine's Transform (UnityEngine): parent and children, local and world
 // position, rotation and scale, Find by path.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum Space
 	{
-		World = 0,
 		Self = 1
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[SerializeField]
 		private Vector3 m_LocalPosition = Vector3.zero;
@@ -42,12 +40,6 @@ namespace UnityEngine
 			set { m_LocalScale = value; }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 position
 		{
 			get { return ReferenceEquals(parentTransform, null) ? m_LocalPosition : parentTransform.TransformPoint(m_LocalPosition); }
@@ -58,12 +50,6 @@ namespace UnityEngine
 		{
 			get { return ReferenceEquals(parentTransform, null) ? m_LocalRotation : parentTransform.rotation * m_LocalRotation; }
 			set { m_LocalRotation = ReferenceEquals(parentTransform, null) ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		// World scale as the product of local scales (rotation ignored).
@@ -78,11 +64,6 @@ namespace UnityEngine
 			return ReferenceEquals(parentTransform, null) ? inParent : parentTransform.TransformPoint(inParent);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 inParent = ReferenceEquals(parentTransform, null) ? p : parentTransform.InverseTransformPoint(p);
@@ -90,19 +71,9 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
 		private static float Div(float a, float b)
 		{
 			return b == 0f ? 0f : a / b;
-		}
-
-		public Vector3 TransformDirection(Vector3 d)
-		{
-			return rotation * d;
 		}
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
@@ -203,28 +174,6 @@ namespace UnityEngine
 				t = next;
 			}
 			return t;
-		}
-
-		public Transform FindChild(string name)
-		{
-			return Find(name);
-		}
-
-		public bool IsChildOf(Transform other)
-		{
-			for(Transform t = this; !ReferenceEquals(t, null); t = t.parentTransform)
-			{
-				if(ReferenceEquals(t, other))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return new List<Transform>(childList).GetEnumerator();
 		}
 	}
 }
