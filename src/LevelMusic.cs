@@ -188,7 +188,9 @@ public class LevelMusic : MonoBehaviour {
 		
 		SoundTrack _last_track = now_music;
 
-		_last_track.complete_action = null;
+		// An empty action, not null: levelMusic re-arms a null one, and a switch at the end of a
+		// pass would destroy the fading track and its handler before the outro loads.
+		_last_track.complete_action = delegate {};
 		
 		DontDestroyOnLoad(_last_track.gameObject);
 

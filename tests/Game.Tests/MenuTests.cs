@@ -183,6 +183,9 @@ public class MenuTests
 		toLevel();
 		Play.Do("seconds 5");
 		GameLevel.showLevelDone();
+		// The level clip passes its end during the fade-out: the outro still loads.
+		LevelMusic _music = UnityEngine.Object.FindObjectOfType<LevelMusic>();
+		_music.now_music.setTimePosition(_music.now_clip.length - 0.5f);
 		Assert.Contains("scene changed: game_level -> outro", Play.Do("tap play_next") + Play.Do("seconds 3"));
 		_show = Play.Do("seconds 1") + Play.Do("show");
 		Assert.Contains("outro_theme (loop)", _show);
