@@ -542,8 +542,9 @@ namespace Host
 				new object[] { 2f, "boar", 0.5f, 0, "knight", 1.5f, 0 });
 			Level("level_b",
 				new object[] { 1f, "prize_box", 0.5f, (int)PrizeTypes.Elixir, "wizard", 3f, 0, "totem", 1f, 0 },
-				new object[] { 2f, "hunter", 0.5f, 0, "warlock", 1.5f, 0 },
-				new object[] { 2f, "prize_box", 0.5f, (int)PrizeTypes.Molot1, "rogue", 3f, 0, "shaman", 1f, 0 });
+				new object[] { 2f, "prize_box", 0.5f, (int)PrizeTypes.Sword2, "hunter", 3f, 0, "warlock", 1.5f, 0 },
+				new object[] { 2f, "prize_box", 0.5f, (int)PrizeTypes.Molot1, "rogue", 3f, 0, "shaman", 1f, 0 },
+				new object[] { 2f, "prize_box", 0.5f, (int)PrizeTypes.Armor1, "goblin", 3f, 0 });
 			levels_name = new List<string>();
 			for(int i = 0; i <= 70; i++)
 			{
