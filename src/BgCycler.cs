@@ -60,8 +60,24 @@ public class BgCycler : MonoBehaviour
 		GameLevel.startLevel();
 	}
 
+	/// <summary>
+	/// Starts the level. After a finished level play goes on as play_next does: the next level for
+	/// the gem MenuPlay asks for, or past level 69 the outro.
+	/// </summary>
 	public void letsPlay()
 	{
+		if(GameLevel.level_done)
+		{
+			if(GameLevel.level > 69)
+			{
+				FindObjectOfType<LevelMusic>().toOutro();
+				return;
+			}
+			GameLevel.level++;
+			GameLevel.diamonds--;
+			GameLevel.level_done = false;
+			GameLevel.savePlayerData(true);
+		}
 		startLevel();
 	}
 

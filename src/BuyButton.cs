@@ -66,6 +66,7 @@ public class BuyButton : MonoBehaviour {
 			break;
 		case "replay":
 			TimePause.setPauseOFF("pause_button");
+			GameLevel.level_done = false;
 			Camera.main.GetComponent<GameCamera>().isLoading = true;	// перезагрузка и уровня и бэкграунда
 			while (_parent.GetComponent<SpinePerson>() == null){
 				if (_parent.parent == null) break;

@@ -158,6 +158,12 @@ public class MenuTests
 		boot(3, true, 1);
 		Play.Do("tap MenuPlay");
 		Assert.NotNull(Play.Find("tk2dCamera/greeting"));
+		Assert.Contains("scene changed: main_menu -> game_level", Play.Do("seconds 8"));
+		Assert.Equal(new object[] { 4, 0d, false }, new object[] { GameLevel.level, System.Math.Round(GameLevel.diamonds, 2), GameLevel.level_done });
+		// Past level 69 the finished game goes on to the outro.
+		boot(70, true, 1);
+		Play.Do("tap MenuPlay");
+		Assert.Contains("scene changed: main_menu -> outro", Play.Do("seconds 5"));
 		boot(3, true, 0.5);
 		string _show = Play.Do("tap MenuPlay") + Play.Do("seconds 3") + Play.Do("show");
 		Assert.Null(Play.Find("tk2dCamera/greeting"));

@@ -163,7 +163,8 @@ public class ProgressTests
 		Play.Do("frames 2");
 		Play.Do("tap replay");
 		until(ready, 10);
-		Assert.Equal(new object[] { 1, 19d }, new object[] { GameLevel.level, gems() });
+		// The same level again, to be won again: it is no longer done.
+		Assert.Equal(new object[] { 1, 19d, false }, new object[] { GameLevel.level, gems(), GameLevel.level_done });
 
 		GameLevel.showLevelDone();
 		Play.Do("frames 2");
