@@ -1,7 +1,6 @@
 // The assets of the engine's project folder, made in code: audio clips, placeholder sprites, prefabs
 // (windows, effects, projectiles, the level skin), the persons with their skeletons, and the level files.
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Syletix.Controllers;
 using Syletix.LocalData;
@@ -373,11 +372,17 @@ namespace Host
 			p.rip = rip;
 			p.attack_effect = hit;
 			Prefab("persons/" + name, p.gameObject);
+			Res(name, p);
+			return p;
+		}
+
+		// The Persons/NAME asset that names the prefab a level spawns.
+		static void Res(string name, SpinePerson prefab)
+		{
 			PersRes res = ScriptableObject.CreateInstance<PersRes>();
 			res.name = name;
-			res.prefab = p;
+			res.prefab = prefab;
 			EngineHost.RegisterResource("Persons/" + name, res);
-			return p;
 		}
 
 		static SummonerData Summon(float after, SpinePerson[] bots, float to_battle_time)
@@ -410,10 +415,7 @@ namespace Host
 			{
 				player.armors.Add(Hero("hero_armor" + i));
 			}
-			PersRes hero = ScriptableObject.CreateInstance<PersRes>();
-			hero.name = "hero";
-			hero.prefab = player;
-			EngineHost.RegisterResource("Persons/hero", hero);
+			Res("hero", player);
 
 			SpinePerson goblin = Enemy("goblin", 2, 6f);
 			SpinePerson boar = Enemy("boar", 4, 8f);
@@ -459,10 +461,7 @@ namespace Host
 			SpinePerson box = MakePerson("prize_box", 1, 1f, "bone_icon", icons);
 			box.init_sound = clips["prize"];
 			Prefab("persons/prize_box", box.gameObject);
-			PersRes box_res = ScriptableObject.CreateInstance<PersRes>();
-			box_res.name = "prize_box";
-			box_res.prefab = box;
-			EngineHost.RegisterResource("Persons/prize_box", box_res);
+			Res("prize_box", box);
 		}
 
 		// The player: ten weapons on the "sword_r" bone (five swords, five hammers), medicine, shield.
@@ -573,12 +572,15 @@ namespace Host
 			data.setValue("level_skin", "skins/forest");
 			data.setValue("fight_mus", 1);
 			data.setValue("prizes_test", new int[0]);
+			RegisterLevel(name, data);
+		}
+
+		// Registers the store as the level file levels/NAME, encrypted with the key Levels reads it with.
+		public static void RegisterLevel(string name, StorageDataLite data)
+		{
 			data.prepareToSerialize();
 			byte[] key = (byte[])typeof(Levels).GetField("level_key", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "levels"));
-			StorageDataLoader.SaveObject("levels/" + name, data, true, key);
-			byte[] bytes = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "levels", name));
-			EngineHost.RegisterResource("levels/" + name, EngineHost.MakeTextAsset(name, bytes));
+			EngineHost.RegisterResource("levels/" + name, EngineHost.MakeTextAsset(name, StorageDataLoader.SaveToBytes(data, true, key)));
 		}
 	}
 }

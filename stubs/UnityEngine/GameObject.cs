@@ -20,21 +20,17 @@ namespace UnityEngine
 		private Transform cachedTransform;
 		private string tagName = "Untagged";
 
-		public GameObject(string name)
+		public GameObject(string name) : this(name, true)
 		{
-			this.name = name;
-			Runtime.Register(this);
-			cachedTransform = new Transform();
-			Runtime.Attach(this, cachedTransform, true);
 		}
 
-		// Used by Instantiate: the copy gets its Transform, no messages yet.
-		internal GameObject(string name, bool quiet)
+		// Instantiate passes wake false: the copy gets its Transform, no messages yet.
+		internal GameObject(string name, bool wake)
 		{
 			this.name = name;
 			Runtime.Register(this);
 			cachedTransform = new Transform();
-			Runtime.Attach(this, cachedTransform, false);
+			Runtime.Attach(this, cachedTransform, wake);
 		}
 
 		public Transform transform { get { return cachedTransform; } }
@@ -166,28 +162,24 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			string path = name.StartsWith("/") ? name.Substring(1) : name;
+			bool rootOnly = name.StartsWith("/");
+			string path = rootOnly ? name.Substring(1) : name;
 			int slash = path.IndexOf('/');
+			string first = slash < 0 ? path : path.Substring(0, slash);
 			foreach(GameObject go in Runtime.LiveObjects())
 			{
-				if(!go.activeInHierarchy)
+				if(!go.activeInHierarchy || go.name != first || (rootOnly && !ReferenceEquals(go.transform.parent, null)))
 				{
 					continue;
 				}
 				if(slash < 0)
 				{
-					if(go.name == path && (!name.StartsWith("/") || ReferenceEquals(go.transform.parent, null)))
-					{
-						return go;
-					}
+					return go;
 				}
-				else if(go.name == path.Substring(0, slash) && (!name.StartsWith("/") || ReferenceEquals(go.transform.parent, null)))
+				Transform t = go.transform.Find(path.Substring(slash + 1));
+				if(!ReferenceEquals(t, null) && t.gameObject.activeInHierarchy)
 				{
-					Transform t = go.transform.Find(path.Substring(slash + 1));
-					if(!ReferenceEquals(t, null) && t.gameObject.activeInHierarchy)
-					{
-						return t.gameObject;
-					}
+					return t.gameObject;
 				}
 			}
 			return null;

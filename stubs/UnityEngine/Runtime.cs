@@ -56,9 +56,9 @@ namespace UnityEngine
 			// A few passes, for objects made by OnDestroy handlers; what is left is simply marked.
 			for(int pass = 0; pass < 3; pass++)
 			{
-				foreach(GameObject go in objects.ToArray())
+				foreach(GameObject go in LiveObjects())
 				{
-					if(!go.destroyed && ReferenceEquals(go.transform.parent, null))
+					if(ReferenceEquals(go.transform.parent, null))
 					{
 						DestroyNow(go);
 					}
@@ -182,9 +182,9 @@ namespace UnityEngine
 
 		internal static void WakeAll()
 		{
-			foreach(GameObject go in objects.ToArray())
+			foreach(GameObject go in LiveObjects())
 			{
-				if(!go.destroyed && ReferenceEquals(go.transform.parent, null))
+				if(ReferenceEquals(go.transform.parent, null))
 				{
 					RefreshHierarchy(go);
 				}
@@ -366,9 +366,9 @@ namespace UnityEngine
 		{
 			if(typeof(GameObject).IsAssignableFrom(type))
 			{
-				foreach(GameObject go in objects.ToArray())
+				foreach(GameObject go in LiveObjects())
 				{
-					if(!go.destroyed && go.activeInHierarchy)
+					if(go.activeInHierarchy)
 					{
 						yield return go;
 					}
@@ -520,7 +520,7 @@ namespace UnityEngine
 
 		private static GameObject CloneTree(GameObject source, GameObject parent, Dictionary<object, object> map)
 		{
-			GameObject go = new GameObject(source.name, true);
+			GameObject go = new GameObject(source.name, false);
 			go.activeFlag = source.activeFlag;
 			go.tag = source.tag;
 			go.layer = source.layer;
@@ -743,9 +743,9 @@ namespace UnityEngine
 
 		private static void LoadLevelNow(string level)
 		{
-			foreach(GameObject go in objects.ToArray())
+			foreach(GameObject go in LiveObjects())
 			{
-				if(!go.destroyed && !go.prefab && !go.keepOnLoad && ReferenceEquals(go.transform.parent, null))
+				if(!go.prefab && !go.keepOnLoad && ReferenceEquals(go.transform.parent, null))
 				{
 					DestroyNow(go);
 				}

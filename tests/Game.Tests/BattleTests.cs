@@ -81,11 +81,7 @@ public class BattleTests
 		Play.Boot();
 		StorageDataLite _data = new StorageDataLite();
 		_data.setValue("level_skin", "skins/forest");
-		_data.prepareToSerialize();
-		byte[] _key = (byte[])typeof(Levels).GetField("level_key", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		StorageDataLoader.SaveObject("levels/empty", _data, true, _key);
-		byte[] _bytes = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "levels", "empty"));
-		EngineHost.RegisterResource("levels/empty", EngineHost.MakeTextAsset("empty", _bytes));
+		Host.GameAssets.RegisterLevel("empty", _data);
 		Host.GameAssets.levels_name[4] = "levels/empty";
 		GameLevel.level = 4;
 		Play.Do("seconds 2");

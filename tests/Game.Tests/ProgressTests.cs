@@ -80,9 +80,9 @@ public class ProgressTests
 
 	static T saved<T>(string _key)
 	{
-		object[] _args = { null, _key, default(T) };
-		typeof(StorageDataLite).GetMethod("getValue_IOS", new Type[] { typeof(T).MakeByRefType(), typeof(string), typeof(T) }).Invoke(saved(), _args);
-		return (T)_args[0];
+		T _value;
+		saved().getValue_IOS(out _value, _key, default(T));
+		return _value;
 	}
 
 	[Fact]

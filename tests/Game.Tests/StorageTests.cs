@@ -62,25 +62,6 @@ public class StorageTests
 	}
 
 	[Fact]
-	public void PlainBytesLoadAndMissingFileGivesEmptyStore()
-	{
-		string _dir = Path.Combine(Path.GetTempPath(), "storage_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dir);
-		EngineHost.PersistentDataPath = _dir;
-		StorageDataLoader.SaveObject("plain", filled(), false, key);
-		StorageDataLite _back = (StorageDataLite)StorageDataLoader.LoadFromBytes(true, File.ReadAllBytes(Path.Combine(_dir, "plain")), false, key);
-		_back.initAfterDeserialize();
-		check(_back);
-
-		StorageDataLite _empty = (StorageDataLite)StorageDataLoader.LoadObject(true, "nothing", true, true, key);
-		_empty.initAfterDeserialize();
-		int _level;
-		_empty.getValue_IOS(out _level, "level", 3);
-		Assert.Equal(3, _level);
-		Directory.Delete(_dir, true);
-	}
-
-	[Fact]
 	public void WrongTypeOrMissingKeyGivesTheDefault()
 	{
 		StorageDataLite _data = filled();

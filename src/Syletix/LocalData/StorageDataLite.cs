@@ -26,44 +26,13 @@ namespace Syletix.LocalData
 		[NonSerialized]
 		Dictionary<string, object> data = new Dictionary<string, object>();
 
-		public void getValue_IOS(out float _value, string _key, float _default)
+		/// <summary>
+		/// The stored value when there is one of type T, else the default.
+		/// </summary>
+		public void getValue_IOS<T>(out T _value, string _key, T _default)
 		{
-			_value = getValue(_key, _default);
-		}
-
-		public void getValue_IOS(out int _value, string _key, int _default)
-		{
-			_value = getValue(_key, _default);
-		}
-
-		public void getValue_IOS(out double _value, string _key, double _default)
-		{
-			_value = getValue(_key, _default);
-		}
-
-		public void getValue_IOS(out bool _value, string _key, bool _default)
-		{
-			_value = getValue(_key, _default);
-		}
-
-		public void getValue_IOS(out string _value, string _key, string _default)
-		{
-			_value = getValue(_key, _default);
-		}
-
-		public void getValue_IOS(out DateTime _value, string _key, DateTime _default)
-		{
-			_value = getValue(_key, _default);
-		}
-
-		public void getValue_IOS(out bool[] _value, string _key, bool[] _default)
-		{
-			_value = getValue(_key, _default);
-		}
-
-		public void getValue_IOS(out int[] _value, string _key, int[] _default)
-		{
-			_value = getValue(_key, _default);
+			object _stored;
+			_value = data.TryGetValue(_key, out _stored) && _stored is T ? (T)copy(_stored) : _default;
 		}
 
 		/// <summary>
@@ -98,19 +67,6 @@ namespace Syletix.LocalData
 			{
 				data[_keys[_i]] = copy(_values[_i]);
 			}
-		}
-
-		/// <summary>
-		/// The stored value when there is one of type T, else the default.
-		/// </summary>
-		private T getValue<T>(string _key, T _default)
-		{
-			object _stored;
-			if(data.TryGetValue(_key, out _stored) && _stored is T)
-			{
-				return (T)copy(_stored);
-			}
-			return _default;
 		}
 
 		private static object copy(object _value)

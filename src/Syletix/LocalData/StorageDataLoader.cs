@@ -17,6 +17,14 @@ namespace Syletix.LocalData
 	{
 		public static void SaveObject(string _path, StorageDataLite _data, bool _encrypt, byte[] _key)
 		{
+			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, _path), SaveToBytes(_data, _encrypt, _key));
+		}
+
+		/// <summary>
+		/// The bytes SaveObject writes, as LoadFromBytes reads them.
+		/// </summary>
+		public static byte[] SaveToBytes(StorageDataLite _data, bool _encrypt, byte[] _key)
+		{
 			MemoryStream _stream = new MemoryStream();
 			BinaryWriter _writer = new BinaryWriter(_stream);
 			_writer.Write(_data._keys.Count);
@@ -40,7 +48,7 @@ namespace Syletix.LocalData
 					_cipher.CopyTo(_bytes, _iv.Length);
 				}
 			}
-			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, _path), _bytes);
+			return _bytes;
 		}
 
 		/// <summary>
