@@ -28,7 +28,6 @@ public class BgCycler : MonoBehaviour
 
 	void Update()
 	{
-		if(self != this) return;
 		GameLevel.timeCheck();
 	}
 
@@ -53,10 +52,7 @@ public class BgCycler : MonoBehaviour
 	/// </summary>
 	public static void startLevel()
 	{
-		if(self != null && self.preloader != null)
-		{
-			self.preloader.SetActive(true);
-		}
+		self.preloader.SetActive(true);
 		GameLevel.startLevel();
 	}
 
@@ -86,10 +82,7 @@ public class BgCycler : MonoBehaviour
 	/// </summary>
 	public static void removePreloader(bool _show)
 	{
-		if(self != null && self.preloader != null)
-		{
-			self.preloader.SetActive(_show);
-		}
+		self.preloader.SetActive(_show);
 	}
 
 	/// <summary>

@@ -93,7 +93,7 @@ public class LevelMusic : MonoBehaviour {
 		
 		complete_test += Time.deltaTime;
 		// Switching is normally driven by the track's completion callback; re-armed every frame
-		// because it is cleared at 209.
+		// because toMenu, toIntro and the 13-second fallback below clear it.
 		if(now_music.complete_action ==  null) now_music.complete_action = testChangeTrack;
 		// Fallback: after 13 seconds without a switch the change is forced at the current playback
 		// position.

@@ -32,8 +32,8 @@ public class SPFacebook : SocialEventDispatcher
 
 	private bool	cancelNextPost;
 
-	/// <summary>TEST ONLY: the next Post answers as a share dialog the user cancelled.</summary>
-	public void CancelNextPostForTest()
+	/// <summary>TEST ONLY (internal, seen by the test assembly): the next Post answers as a share dialog the user cancelled.</summary>
+	internal void CancelNextPostForTest()
 	{
 		cancelNextPost	= true;
 	}

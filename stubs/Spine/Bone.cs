@@ -31,9 +31,9 @@ namespace Spine
 			{
 				WorldX			= Data.x;
 				WorldY			= Data.y;
-				WorldRotation	= Data.rotation;
-				worldScaleX		= Data.scaleX;
-				worldScaleY		= Data.scaleY;
+				WorldRotation	= 0;
+				worldScaleX		= 1;
+				worldScaleY		= 1;
 				return;
 			}
 			double radians	= Parent.WorldRotation * Math.PI / 180;
@@ -43,9 +43,9 @@ namespace Spine
 			float py		= Data.y * Parent.worldScaleY;
 			WorldX			= Parent.WorldX + px * cos - py * sin;
 			WorldY			= Parent.WorldY + px * sin + py * cos;
-			WorldRotation	= Parent.WorldRotation + Data.rotation;
-			worldScaleX		= Parent.worldScaleX * Data.scaleX;
-			worldScaleY		= Parent.worldScaleY * Data.scaleY;
+			WorldRotation	= Parent.WorldRotation;
+			worldScaleX		= Parent.worldScaleX;
+			worldScaleY		= Parent.worldScaleY;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the skeletal animation plug-in's BoneData (Spine): a bone's name, parent and setup pose.
+// Stand-in for the skeletal animation plug-in's BoneData (Spine): a bone's name, parent and setup position.
 
 namespace Spine
 {
@@ -7,12 +7,9 @@ namespace Spine
 		public string	Name;
 		public BoneData	Parent;
 
-		/// <summary>Setup pose relative to the parent bone (rotation in degrees).</summary>
+		/// <summary>Setup position relative to the parent bone; bones are neither rotated nor scaled.</summary>
 		public float	x;
 		public float	y;
-		public float	rotation;
-		public float	scaleX	= 1;
-		public float	scaleY	= 1;
 
 		public BoneData(string name, BoneData parent)
 		{

@@ -68,10 +68,10 @@ public static class Unibiller
 
 	/// <summary>
 	/// TEST ONLY: the next initiatePurchase of the item with this id completes instead of being
-	/// cancelled (null disarms). Only a test may call this; the game, the host, settings and the
-	/// start never do.
+	/// cancelled (null disarms). Internal: only the test assembly sees it; the game, the host,
+	/// settings and the start never do.
 	/// </summary>
-	public static void CompleteNextPurchaseForTest(string id)
+	internal static void CompleteNextPurchaseForTest(string id)
 	{
 		completeNextForTest	= id;
 	}

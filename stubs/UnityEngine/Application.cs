@@ -18,7 +18,6 @@ namespace UnityEngine
 		internal static LogCallback logCallback;
 
 		public static string loadedLevelName { get; internal set; } = string.Empty;
-		public static int loadedLevel { get; internal set; } = -1;
 		public static bool isPlaying { get { return true; } }
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
 

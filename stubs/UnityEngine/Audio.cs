@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		// While true no AudioSource advances.
 		public static bool pause { get; set; }
-		public static float volume { get; set; } = 1f;
 	}
 
 	// time advances each frame by Time.unscaledDeltaTime * pitch (sound plays on while timeScale is 0) while playing and not AudioListener.pause; a

@@ -15,7 +15,6 @@ namespace UnityEngine
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f;
 
 		public float pixelWidth { get { return Screen.w; } }
 		public float pixelHeight { get { return Screen.h; } }
@@ -76,7 +75,8 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 p)
 		{
-			Vector3 origin = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
+			// From the near clip plane, 0.3 in front of the camera.
+			Vector3 origin = ScreenToWorldPoint(new Vector3(p.x, p.y, 0.3f));
 			return new Ray(origin, transform.rotation * Vector3.forward);
 		}
 

@@ -4,15 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	// Plays from the moment its object wakes (playOnAwake); a non-looping system is stopped once it
-	// has run its duration since Play or creation.
+	// Plays from the moment its object wakes; a non-looping system is stopped once it
+	// has run its duration since it woke.
 	public class ParticleSystem : Component, IFrameTicker
 	{
 		public float duration = 5f;
 		public bool loop = true;
 		public bool enableEmission = true;
-		public bool playOnAwake = true;
-		public float playbackSpeed = 1f;
 		[System.NonSerialized]
 		private bool playing;
 		[System.NonSerialized]
@@ -22,27 +20,7 @@ namespace UnityEngine
 
 		private void Awake()
 		{
-			if(playOnAwake)
-			{
-				Play(false);
-			}
-		}
-
-		public void Play(bool withChildren = true)
-		{
-			foreach(ParticleSystem ps in Systems(withChildren))
-			{
-				if(!ps.playing)
-				{
-					ps.elapsed = 0f;
-				}
-				ps.playing = true;
-			}
-		}
-
-		private IEnumerable<ParticleSystem> Systems(bool withChildren)
-		{
-			return withChildren ? (IEnumerable<ParticleSystem>)GetComponentsInChildren<ParticleSystem>(true) : new ParticleSystem[] { this };
+			playing = true;
 		}
 
 		void IFrameTicker.Tick()
@@ -51,7 +29,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			elapsed += Time.deltaTime * playbackSpeed;
+			elapsed += Time.deltaTime;
 			if(!loop && elapsed >= duration)
 			{
 				playing = false;

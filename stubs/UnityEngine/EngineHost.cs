@@ -25,9 +25,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			AudioListener.pause = false;
-			AudioListener.volume = 1f;
 			Application.loadedLevelName = string.Empty;
-			Application.loadedLevel = -1;
 			Random.Reseed(0);
 		}
 
@@ -86,13 +84,6 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches)
 		{
 			Input.SetTouches(touches);
-		}
-
-		// Input.mousePosition and button 0 from the next frame on; GetMouseButtonDown/Up are true for the
-		// one frame the state changes.
-		public static void SetMouse(Vector3 position, bool down)
-		{
-			Input.SetMouse(position, down);
 		}
 
 		// Bounds size (before scale) for a renderer with no sprite or text.

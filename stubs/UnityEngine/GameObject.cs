@@ -35,7 +35,6 @@ namespace UnityEngine
 
 		public Transform transform { get { return cachedTransform; } }
 		public GameObject gameObject { get { return this; } }
-		public int layer { get; set; }
 
 		public string tag
 		{

@@ -1,5 +1,5 @@
-// Stand-in for the game engine's Input (UnityEngine): touches and mouse as the host sets them
-// (EngineHost.SetTouches / SetMouse), taking effect at the start of the next frame.
+// Stand-in for the game engine's Input (UnityEngine): touches as the host sets them
+// (EngineHost.SetTouches), taking effect at the start of the next frame. The host has no mouse.
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -29,33 +29,29 @@ namespace UnityEngine
 	{
 		private static Touch[] current = new Touch[0];
 		private static Touch[] next = new Touch[0];
-		private static bool mouseDown;
-		private static bool mouseWasDown;
-		private static bool nextMouseDown;
-		private static Vector3 nextMousePosition;
 
 		public static int touchCount { get { return current.Length; } }
-		public static Vector3 mousePosition { get; private set; }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
 		public static Touch GetTouch(int index)
 		{
 			return current[index];
 		}
 
-		// Only button 0 (the host's one mouse button) is ever down.
+		// No mouse: no button is ever down.
 		public static bool GetMouseButton(int button)
 		{
-			return button == 0 && mouseDown;
+			return false;
 		}
 
 		public static bool GetMouseButtonDown(int button)
 		{
-			return button == 0 && mouseDown && !mouseWasDown;
+			return false;
 		}
 
 		public static bool GetMouseButtonUp(int button)
 		{
-			return button == 0 && !mouseDown && mouseWasDown;
+			return false;
 		}
 
 		internal static void SetTouches(Touch[] touches)
@@ -63,27 +59,15 @@ namespace UnityEngine
 			next = touches ?? new Touch[0];
 		}
 
-		internal static void SetMouse(Vector3 position, bool down)
-		{
-			nextMousePosition = position;
-			nextMouseDown = down;
-		}
-
 		internal static void BeginFrame()
 		{
 			current = next;
-			mouseWasDown = mouseDown;
-			mouseDown = nextMouseDown;
-			mousePosition = nextMousePosition;
 		}
 
 		internal static void Reset()
 		{
 			current = new Touch[0];
 			next = new Touch[0];
-			mouseDown = mouseWasDown = nextMouseDown = false;
-			nextMousePosition = Vector3.zero;
-			mousePosition = Vector3.zero;
 		}
 	}
 }

@@ -155,7 +155,6 @@ namespace UnityEngine
 		private Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
 		public Shader shader;
-		public int renderQueue = -1;
 
 		public Material(Shader shader)
 		{
@@ -166,7 +165,6 @@ namespace UnityEngine
 		public Material(Material source)
 		{
 			shader = source.shader;
-			renderQueue = source.renderQueue;
 			name = source.name;
 			floats = new Dictionary<string, float>(source.floats);
 			colors = new Dictionary<string, Color>(source.colors);
@@ -203,16 +201,13 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
 	}
 
+	// No pixels are kept.
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height)
 		{
-			this.width = width;
-			this.height = height;
 		}
 	}
 
@@ -231,7 +226,6 @@ namespace UnityEngine
 				}
 				return fontMaterial;
 			}
-			set { fontMaterial = value; }
 		}
 	}
 

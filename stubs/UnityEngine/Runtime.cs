@@ -523,7 +523,6 @@ namespace UnityEngine
 			GameObject go = new GameObject(source.name, false);
 			go.activeFlag = source.activeFlag;
 			go.tag = source.tag;
-			go.layer = source.layer;
 			map[source] = go;
 			map[source.transform] = go.transform;
 			if(parent != null)
@@ -751,7 +750,6 @@ namespace UnityEngine
 				}
 			}
 			Application.loadedLevelName = level;
-			Application.loadedLevel = sceneOrder.IndexOf(level);
 			Action build;
 			if(scenes.TryGetValue(level, out build) && build != null)
 			{

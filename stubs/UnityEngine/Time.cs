@@ -15,9 +15,9 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get { return (float)gameTime; } }
 		public static float realtimeSinceStartup { get { return (float)realTime; } }
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
+		public static float maximumDeltaTime { get; } = 1f / 3f;
 		// FixedUpdate runs once per this much game time.
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 
 		public static float timeScale
 		{
@@ -40,8 +40,6 @@ namespace UnityEngine
 			unscaledDeltaTime = 0f;
 			gameTime = 0.0;
 			realTime = 0.0;
-			maximumDeltaTime = 1f / 3f;
-			fixedDeltaTime = 0.02f;
 		}
 	}
 }

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The host makes one with ScriptableObject.CreateInstance and fills spriteDefinitions. Sprite
-/// pixels per world unit are invOrthoSize x halfTargetHeight (100 by default).
+/// Sprite pixels per world unit are invOrthoSize x halfTargetHeight (100 by default).
 /// </summary>
 public class tk2dSpriteCollectionData : ScriptableObject
 {

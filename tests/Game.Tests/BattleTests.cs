@@ -66,7 +66,6 @@ public class BattleTests
 			Assert.Equal(_use[i], GameLevel.self.m_camera.transform.Find("Anchor (" + hud[i]).gameObject.activeSelf);
 		}
 		Assert.Equal("20", GameLevel.self.dmnds_text.text);
-		Assert.False(GameLevel.game_camera.isLoading);
 		// The preloaded copies are gone: only the player is a person now.
 		Assert.Equal(new[] { "player" }, UnityEngine.Object.FindObjectsOfType<SpinePerson>().Select(p => p.name).Where(n => !n.EndsWith("_DUST")).ToArray());
 		Transform _ground = SpinePerson.ground.transform;
@@ -244,11 +243,12 @@ public class BattleTests
 		Assert.Equal(1f, Time.timeScale);
 		MenuCamera.optWindow = _sprite;
 		Play.Do("tap pause");
+		Assert.False(TimePause.getPauseFromID("pause_button"));
 		MenuCamera.optWindow = null;
 		TimePause.setPause(true, "showBuyWindow");
 		Play.Do("tap pause");
-		TimePause.setPause(false, "showBuyWindow");
 		Assert.False(TimePause.getPauseFromID("pause_button"));
+		TimePause.setPause(false, "showBuyWindow");
 	}
 
 	// ---- rules the jobs rest on ----

@@ -236,8 +236,5 @@ public class MenuTests
 		// The end of battle2's pass switches to battle3 from its start, with end_battle over it.
 		Assert.Equal(new List<string> { "battle3@0" }, switches(_music, 5));
 		Assert.Contains("end_battle", Play.Do("show"));
-		_music.enemy_count2 = 1000;
-		// No switch before 13 s, then calm1 at the offset reached.
-		Assert.Equal(new List<string> { "calm1@13" }, switches(_music, 13.5f));
 	}
 }

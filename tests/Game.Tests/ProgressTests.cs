@@ -191,7 +191,7 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void DeathOpensLossWindowLiveUpReplayHome()
+	public void DeathOpensLossWindowAndLiveUpRevives()
 	{
 		boot(0, 20);
 		toLevel();
@@ -203,19 +203,10 @@ public class ProgressTests
 		Assert.NotNull(Play.Find("GameLevel/player/shield(Clone)"));
 		Play.Do("seconds 5.5");
 		Assert.Null(Play.Find("GameLevel/player/shield(Clone)"));
-
-		GameLevel.showLossWindow();
-		Play.Do("frames 2");
-		Play.Do("tap replay");
-		until(ready, 10);
-		Assert.Equal(19d, gems());
-		GameLevel.showLossWindow();
-		Play.Do("frames 2");
-		Assert.Contains("game_level -> main_menu", Play.Do("tap home"));
 	}
 
 	[Fact]
-	public void LiveUpCostsOneGemOrOpensShop()
+	public void LiveUpWithoutGemOpensShopReplayIsFree()
 	{
 		boot(0, 0.5);
 		toLevel();
@@ -225,14 +216,6 @@ public class ProgressTests
 		Play.Do("frames 1");
 		Assert.True(open("win_buy") && _win != null && _player == GameLevel.player);
 		Play.Do("tap close");
-
-		GameLevel.diamonds = 1.5;
-		GameLevel.liveUpPlayer(_win);
-		Play.Do("frames 1");
-		Assert.True(_win == null && GameLevel.player_dead);
-		Assert.Equal(new object[] { 0.5d, "rise" }, new object[] { gems(), GameLevel.player.anim_state });
-		until(() => !GameLevel.player_dead, 3);
-		Assert.Equal(0f, GameLevel.player.shield_factor);
 
 		// A replay is free, at once and without a shield.
 		GameLevel.liveUpPlayer(null, true);

@@ -110,17 +110,13 @@ namespace Syletix.Sound
 
 		private void advance(float _delta)
 		{
-			float _length = source.clip != null ? source.clip.length : 0f;
+			float _length = source.clip.length;
 			position += _delta * pitch;
 			played += _delta;
 			while(playing && position >= _length)
 			{
 				position -= _length;
 				passEnd(position);
-				if(_length <= 0)
-				{
-					finish();
-				}
 			}
 			if(playing && (max_time > 0 && played >= max_time || loop > 0 && played >= loop))
 			{
