@@ -48,11 +48,6 @@ namespace UnityEngine
 			return owner.GetComponent(type);
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			return owner.GetComponentsInChildren<T>(includeInactive);
-		}
-
 		public void SendMessage(string methodName)
 		{
 			owner.SendMessage(methodName);

@@ -101,39 +101,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			foreach(Component c in components)
-			{
-				if(!c.destroyed && c is T)
-				{
-					list.Add((T)(object)c);
-				}
-			}
-			return list.ToArray();
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			CollectInChildren(list, includeInactive);
-			return list.ToArray();
-		}
-
-		private void CollectInChildren<T>(List<T> list, bool includeInactive)
-		{
-			if(!includeInactive && !activeInHierarchy)
-			{
-				return;
-			}
-			list.AddRange(GetComponents<T>());
-			foreach(Transform child in cachedTransform.childList)
-			{
-				child.gameObject.CollectInChildren(list, includeInactive);
-			}
-		}
-
 		public void SendMessage(string methodName)
 		{
 			Runtime.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
