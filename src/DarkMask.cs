@@ -29,6 +29,6 @@ public class DarkMask : MonoBehaviour {
 		if(editable)
 			hideFlags = HideFlags.None;
 		else
-			hideFlags = HideFlags.None;
+			hideFlags = HideFlags.NotEditable;
 	}
 }

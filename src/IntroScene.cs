@@ -69,9 +69,8 @@ public class IntroScene : MonoBehaviour {
 			// pixelWidth and pixelHeight are floats, so this is the screen ratio over 4:3:
 			// 1920x1080 gives 1.78/1.333 = 1.33.
 			screen_ratio =  _camera.pixelWidth/_camera.pixelHeight/(4f/3);
-			// Adds the ratio to the existing x scale rather than multiplying, so a back scale of 1
-			// becomes 2.33 at 1.33.
-			_camera.transform.Find("back").localScale = _camera.transform.Find("back").localScale + new Vector3(screen_ratio , 1 , 1);
+			// Widens the back by the ratio, so a back scale of 1 becomes 1.33 at 1.33.
+			_camera.transform.Find("back").localScale = Vector3.Scale(_camera.transform.Find("back").localScale, new Vector3(screen_ratio , 1 , 1));
 		}
 		
 		setAnimSpeed(1);

@@ -1083,11 +1083,9 @@ public class SpinePerson : MonoBehaviour
 			{
 				bool	_q1	= _summoner == null || _summoner.dead;
 
-				// The countdown is paused while the summoner is frozen. The same subtraction
-				// happens on both branches.
+				// The countdown is paused while the summoner is frozen.
 				if(!_q1 && _summoner.spine_anim.timeScale == 0)
 				{
-					_need_time	= _need_time - Time.deltaTime;
 					return;
 				}
 				
@@ -2018,6 +2016,7 @@ public class SpinePerson : MonoBehaviour
 		else
 		{
 			_effect				= _target.last_poison[_name];
+			_pers_fx			= _target.light_prefabs.Find((_fx) => _fx != null && _fx.light == _effect);
 
 			if(_target.l_pois_damage[_name] <= pois_damage)
 			{
@@ -2746,8 +2745,10 @@ public class SpinePerson : MonoBehaviour
 				}
 			}
 		}
-
-		now_x				+= ground.speedX * player_speed * Time.smoothDeltaTime;
+		else
+		{
+			now_x			+= ground.speedX * player_speed * Time.smoothDeltaTime;
+		}
 		right_x					= now_x + size_x;
 		setPosition();
 	}

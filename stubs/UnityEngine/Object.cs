@@ -131,6 +131,7 @@ namespace UnityEngine
 
 	public enum HideFlags
 	{
-		None = 0
+		None = 0,
+		NotEditable = 8
 	}
 }

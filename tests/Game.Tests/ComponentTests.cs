@@ -68,6 +68,18 @@ public class ComponentTests
 		string run = Example.Run();
 		Assert.Contains("wrapped to 3 lines shown of 5 (max scroll 2): \"A hero runs through waves |of enemies with sword and |hammer, opens prize boxes \"", run);
 		Assert.Contains("scrolled to line 2: \"hammer, opens prize boxes |and gathers gems for the |next level.\"; collider (0.00,0.00)..(2.00,-0.48)", run);
+		// A copy from an area that was never enabled.
+		GameObject off = new GameObject("off");
+		off.SetActive(false);
+		off.AddComponent<MeshRenderer>();
+		TextMesh mesh = off.AddComponent<TextMesh>();
+		mesh.font = new Font();
+		mesh.characterSize = 0.1f;
+		TextAreaMesh source = off.AddComponent<TextAreaMesh>();
+		source.text = "ab cd";
+		TextAreaMesh copy = area(2f, 1f);
+		copy.copyFrom(source);
+		Assert.Equal("ab cd", copy.unityTextMesh.text);
 	}
 
 	[Fact]

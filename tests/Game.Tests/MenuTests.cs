@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Syletix.Controllers;
 using UnityEngine;
 using Xunit;
 
@@ -84,11 +85,30 @@ public class MenuTests
 		Assert.True(_idles.Count > 2);
 	}
 
+	// A touch listener that leaves the list while it handles the touch.
+	class LeavingListener : MonoBehaviour
+	{
+		public int events;
+
+		void xOnTouchAnyEvent(TouchData _touch_data)
+		{
+			events++;
+			TouchController.current.remove2DListener(gameObject, _touch_data.touchId);
+		}
+	}
+
 	[Fact]
 	public void OptionsSlidersSetVolumesAndSave()
 	{
 		string _dir = boot(0, false, 20);
+		// Two listeners on the finger, the first leaving at once: both still hear the tap.
+		LeavingListener _first = new GameObject("first").AddComponent<LeavingListener>();
+		LeavingListener _second = new GameObject("second").AddComponent<LeavingListener>();
+		TouchController.current.add2DListener(_first.gameObject, 0);
+		TouchController.current.add2DListener(_second.gameObject, 0);
 		string _show = Play.Do("tap show_opt") + Play.Do("show");
+		Assert.Equal(1, _first.events);
+		Assert.Equal(1, _second.events);
 		Assert.Contains("pauses: optWindow", _show);
 		Assert.Contains("windows: OptWindow(Clone)", _show);
 		Assert.Contains("timeScale 0", _show);
@@ -179,6 +199,10 @@ public class MenuTests
 		Play.Do("frames 1");
 		string _show = Play.Do("seconds 1") + Play.Do("show");
 		Assert.Contains("theme (loop)", _show);
+		// The 4:3 back is widened to the 16:9 screen, its height kept.
+		Vector3 _back = Play.Find("Camera/back").transform.localScale;
+		Assert.Equal(1.333f, _back.x, 3);
+		Assert.Equal(1f, _back.y);
 		Play.Do("seconds 1.5");
 		Assert.NotNull(Play.Find("scene2"));
 		_show = Play.Do("seconds 2") + Play.Do("frames 1") + Play.Do("show");

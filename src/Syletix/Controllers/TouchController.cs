@@ -67,9 +67,9 @@ namespace Syletix.Controllers {
 
 		private void touchTest() {
 
-			// Without a camera, one frame is spent picking Camera.current and no input is handled.
+			// Without a camera, one frame is spent picking Camera.main and no input is handled.
 			if(current_camera == null) {
-				current_camera = Camera.current;
+				current_camera = Camera.main;
 				return;
 			}
 
@@ -160,7 +160,7 @@ namespace Syletix.Controllers {
 				}
 				
 				if(anable3D) {
-					dispatchToListener(listeners3d, _fingerId, _touch);
+					dispatchToListener(listeners3d, _fingerId, new TouchData(_fingerId));
 				}
 
 			}
@@ -192,11 +192,11 @@ namespace Syletix.Controllers {
 		/// </summary>
 		public void dispatchToListener(List<GameObject>[] _listeners, int _touchId, TouchData _touch_data) {
 			
-			List<GameObject> _touch_listeners = _listeners[_touchId];
+			// A copy is walked, so listeners added or removed during dispatch change only the next
+			// event.
+			List<GameObject> _touch_listeners = new List<GameObject>(_listeners[_touchId]);
 			
 			int _count = _touch_listeners.Count;
-			// The count is read once, so listeners added during dispatch wait until the next
-			// event.
 			for(int _i = 0; _i<_count; _i++) _touch_listeners[_i]
 				.SendMessage(ON_ANY_EVENT, _touch_data, SendMessageOptions.DontRequireReceiver);
 			

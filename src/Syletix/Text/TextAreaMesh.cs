@@ -91,12 +91,13 @@ namespace Syletix.Text
 		}
 		public void copyFrom(TextAreaMesh _object)
 		{
-			copyFromTextMesh(_object.unityTextMesh);
+			copyFromTextMesh(_object.GetComponent<TextMesh>());
 			fieldWidth = _object.fieldWidth;
 			fieldHeight = _object.fieldHeight;
 			colliderType = _object.colliderType;
 			colliderRectType = _object.colliderRectType;
-			scrollLine = _object.scrollLine;
+			// The field, not the setter: it would clamp to this area's old maximum before layout.
+			_scrollLine = _object.scrollLine;
 			text = _object.text;
 			updateTextArea();
 		}
@@ -632,7 +633,7 @@ namespace Syletix.Text
                 Vector3 B = new Vector3(A.x + field_width, A.y, A.z);
                 Vector3 D = new Vector3(B.x, A.y - field_height, A.z);
                 Vector3 E = new Vector3(A.x, D.y, A.z);
-                poly.pathCount = 4;
+                poly.pathCount = 1;
                 poly.points = new[] { (Vector2) new Vector3(A.x, A.y), (Vector2) new Vector3(B.x, B.y), (Vector2) new Vector3(D.x, D.y), (Vector2) new Vector3(E.x, E.y) };
             }
         }

@@ -36,9 +36,9 @@ namespace Syletix.Utils
         
         
         public void addLog(Log _function) {
-            log += _function;
-            // Dictionary.Add throws when the same handler is added twice.
+            // Dictionary.Add throws when the same handler is added twice, before it is attached.
             log_list.Add(_function, 0);
+            log += _function;
         }
         
         public void removeLog(Log _function) {

@@ -58,9 +58,9 @@ namespace Syletix.Utils.Serializable
 		public void Add(Key key, Value value)
 		{
             int j = _keys.Count;
+			data.Add(key, value);
 			_keys.Add(key);
 			_values.Add(value);
-			data.Add(key, value);
 			finder.Add(key, j);
 		}
 
