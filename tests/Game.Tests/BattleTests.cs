@@ -7,7 +7,7 @@ using Syletix.Utils;
 using UnityEngine;
 using Xunit;
 
-// The game level and its battle (DESIGN.md jobs 5 to 9 and 13), driven through the host's scenes.
+// The game level and its battle driven through the host's scenes.
 public class BattleTests
 {
 	static readonly string[] hud = { "UpperLeft)/sword", "UpperLeft)/molot", "UpperLeft)/shield", "UpperLeft)/med_pack", "UpperRight)/fire_rain", "UpperRight)/berserk", "UpperRight)/ice_wawe", "UpperRight)/lighting" };
@@ -251,7 +251,7 @@ public class BattleTests
 		TimePause.setPause(false, "showBuyWindow");
 	}
 
-	// ---- rules the jobs rest on ----
+	// ---- rules the battle rests on ----
 
 	List<string> heard = new List<string>();
 

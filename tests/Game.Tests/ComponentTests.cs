@@ -8,7 +8,7 @@ using Syletix.Utils.Serializable;
 using UnityEngine;
 using Xunit;
 
-// Jobs 19-21: TextAreaMesh; LightSprite, LayerAnimator, DarkMask, XScaleModifayer, ScreenPlacementExtension;
+// TextAreaMesh; LightSprite, LayerAnimator, DarkMask, XScaleModifayer, ScreenPlacementExtension;
 // TimePause, CustomLog, Dict, tk2dUI*, EditorParticles, testRestart.
 public class ComponentTests
 {

@@ -3,7 +3,7 @@ using Syletix.Controllers;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-4 and 17: main menu, options, play from the menu, intro and outro, level music.
+// Main menu, options, play from the menu, intro and outro, level music.
 public class MenuTests
 {
 	// Boots with this progress saved, as a returning player would.

@@ -5,7 +5,7 @@ using Syletix.Utils;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10-12, 14-16 and 18: prize boxes, level done, death, gems, buying, sharing, saving.
+// Prize boxes, level done, death, gems, buying, sharing, saving.
 public class ProgressTests
 {
 	const BindingFlags any_static = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static;
