@@ -704,7 +704,7 @@ public class GameLevel : MonoBehaviour
     {
         PrizeBoxTypes _icon = PrizeBoxTypes.icon_elixir;
         bool _showed = false;
-        if (_prize < 6)
+        if (_prize < (int)PrizeTypes.Armor1)
         {
             switch (_prize)
             {
@@ -773,7 +773,7 @@ public class GameLevel : MonoBehaviour
                     break;
             }
         }
-        else if(_prize < 11)
+        else if(_prize < (int)PrizeTypes.Sword1)
         {
             switch (_prize)
             {
@@ -819,7 +819,7 @@ public class GameLevel : MonoBehaviour
                 _showed = true;
             }
         }
-        else if (_prize < 16)
+        else if (_prize < (int)PrizeTypes.Molot1)
         {
             switch (_prize)
             {
@@ -959,15 +959,15 @@ public class GameLevel : MonoBehaviour
     /// </summary>
     public static void getPrize(int _prize, bool _testing = false)
     {
-        if (_prize < 6)
+        if (_prize < (int)PrizeTypes.Armor1)
         {
             getAnyPrize(_prize, _testing);
         }
-        else if (_prize < 11)
+        else if (_prize < (int)PrizeTypes.Sword1)
         {
             getArmorPrize(_prize - (int)PrizeTypes.Armor1, _testing);
         }
-        else if (_prize < 16)
+        else if (_prize < (int)PrizeTypes.Molot1)
         {
             getSwordPrize(_prize - (int)PrizeTypes.Sword1, _testing);
         }
@@ -1255,7 +1255,7 @@ public class GameLevel : MonoBehaviour
     public void playerInit()
     {
         SpinePerson.player_speed = player.speedX;
-        player.game_group = 1;
+        player.game_group = (int)BotGroups.player;
         player.health_bar = player_hp.transform.Find("bar").renderer.material;
         sw_mat = player_sw.transform.Find("bar").renderer.material;
         mol_mat = player_mol.transform.Find("bar").renderer.material;

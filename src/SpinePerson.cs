@@ -674,7 +674,7 @@ public class SpinePerson : MonoBehaviour
 		shield_cd			= shield_speed;
 		med_cd				= med_speed;
 		
-		if(game_group == 1)
+		if(game_group == (int)BotGroups.player)
 		{
 			HealthEvent_f	b_f	= new HealthEvent_f(ft);
 			healthEvent			+= b_f;
@@ -771,11 +771,11 @@ public class SpinePerson : MonoBehaviour
 			
 			
 			
-			// Prizes join group 1 and are held on the first run frame with animation disabled
-			// until the player reaches them.
-			if(logic_type == 1)
+			// Prizes join the player's group and are held on the first run frame with animation
+			// disabled until the player reaches them.
+			if(logic_type == (int)BotLogic.BotType.Prize)
 			{
-				game_group			= 1;
+				game_group			= (int)BotGroups.player;
 				pos_z				-= def_down * 2;
 				def_down			= 0.1f;
 				now_y				= pos_y = GameLevel.player.pos_y + def_down;
@@ -3258,7 +3258,7 @@ public class SpinePerson : MonoBehaviour
 		
 		// Non-player attackers resolve hits through the animation event. The player instead uses
 		// the attack_flag window in checkAttackEvent.
-		if(game_group != 1)
+		if(game_group != (int)BotGroups.player)
 		{
 			event_anim_f		+= endAttack;
 		}
@@ -3286,7 +3286,7 @@ public class SpinePerson : MonoBehaviour
 		anim_state				= "attack";
 		startAnimGroup(attack1_anim_id);
 		
-		if(game_group == 1)
+		if(game_group == (int)BotGroups.player)
 		{
 			attack_flag	= true;
 			combo_flag	= true;
@@ -3460,7 +3460,7 @@ public class SpinePerson : MonoBehaviour
 				continue;
 			}
 
-			if(game_group != 1)
+			if(game_group != (int)BotGroups.player)
 			{
 				// The player measures from attack_x, its reach frozen when the swing began. Other
 				// characters use their current fight_x. A target counts as hit when its right edge
@@ -3554,7 +3554,7 @@ public class SpinePerson : MonoBehaviour
 				
 				// A non-player strike is skipped against a target whose own attack event is
 				// already live, so two attackers meeting mid-swing do not both recoil.
-				if(game_group != 1)
+				if(game_group != (int)BotGroups.player)
 				{
 					anim_now.event_complited	= true;
 					attack_flag					= false;
@@ -3901,7 +3901,7 @@ public class SpinePerson : MonoBehaviour
 		
 		// The player is not put into pain while attacking, or while the player is in the "med"
 		// state.
-		if(_pers.game_group != 1 || (_pers.anim_state != "attack" && GameLevel.player.anim_state != "med"))
+		if(_pers.game_group != (int)BotGroups.player || (_pers.anim_state != "attack" && GameLevel.player.anim_state != "med"))
 		{
 			if(_fight_power >= 0)
 			{
@@ -4071,7 +4071,7 @@ public class SpinePerson : MonoBehaviour
 
 			// Player attacks always play the current weapon's animation, whatever clip the group
 			// lists, so switching weapons changes the swing.
-			if(game_group == 1 && anim_state == "attack")
+			if(game_group == (int)BotGroups.player && anim_state == "attack")
 			{
 				_anim2	= anim_now.animation	= spine_anim.skeleton.Data.animations[weapon_anim_id];
 			}
