@@ -240,9 +240,9 @@ public class SpinePerson : MonoBehaviour
 		for(int s=0;s<spSkeleton.Slots.Count;s++)
 		{
 			Spine.SlotData slot	= skData.GetSkeletonData(true).Slots[s];
-			Spine.BoneData o	= slot.BoneData;
+			Spine.BoneData boneData	= slot.BoneData;
 
-			if(o.Name == _boneName && slot.Name == _slotName)
+			if(boneData.Name == _boneName && slot.Name == _slotName)
 			{
 				slotData	= slot;
 				slotDataInd	= s;
@@ -297,9 +297,9 @@ public class SpinePerson : MonoBehaviour
 		for(int s=0;s<spSkeleton.Slots.Count;s++)
 		{
 			Spine.SlotData slot	= skData.GetSkeletonData(true).Slots[s];
-			Spine.BoneData o	= slot.BoneData;
+			Spine.BoneData boneData	= slot.BoneData;
 
-			if(o.Name == _boneName)
+			if(boneData.Name == _boneName)
 			{
 				slotData			= slot;
 				slotDataInd			= s;
@@ -335,9 +335,9 @@ public class SpinePerson : MonoBehaviour
 		// swap x so Spine can unrotate them.
 		for(int i=0;i<def.uvs.Length;i++)
 		{
-			Vector2 aIt	= def.uvs[i];
-			pLT			= Vector2.Min(pLT, aIt);
-			pRB			= Vector2.Max(pRB, aIt);
+			Vector2 uv	= def.uvs[i];
+			pLT			= Vector2.Min(pLT, uv);
+			pRB			= Vector2.Max(pRB, uv);
 		}
 
 		bool flipXY = def.flipped == tk2dSpriteDefinition.FlipMode.Tk2d;
@@ -357,28 +357,28 @@ public class SpinePerson : MonoBehaviour
 		att.RegionWidth				= (int)(def.boundsData[1].x / def.texelSize.x);
 		att.RegionHeight			= (int)(def.boundsData[1].y / def.texelSize.y);
 
-		float pOri1					= def.untrimmedBoundsData[0].x - def.untrimmedBoundsData[1].x / 2;
-		float pOri2					= def.boundsData[0].x - def.boundsData[1].x / 2;
-		att.RegionOffsetX			= (int)((pOri2 - pOri1) / (def.texelSize.x));
+		float untrimmedLeft			= def.untrimmedBoundsData[0].x - def.untrimmedBoundsData[1].x / 2;
+		float trimmedLeft			= def.boundsData[0].x - def.boundsData[1].x / 2;
+		att.RegionOffsetX			= (int)((trimmedLeft - untrimmedLeft) / (def.texelSize.x));
 
-		float pOri3					= def.untrimmedBoundsData[0].y - def.untrimmedBoundsData[1].y / 2;
-		float pOri4					= def.boundsData[0].y - def.boundsData[1].y / 2;
-		att.RegionOffsetY			= (int)((pOri4 - pOri3) / (def.texelSize.y));
+		float untrimmedBottom		= def.untrimmedBoundsData[0].y - def.untrimmedBoundsData[1].y / 2;
+		float trimmedBottom			= def.boundsData[0].y - def.boundsData[1].y / 2;
+		att.RegionOffsetY			= (int)((trimmedBottom - untrimmedBottom) / (def.texelSize.y));
 
 		att.RendererObject			= def.material;
 
 		// Converts sprite pixels to skeleton units through the collection's ortho scale and the
 		// skeleton scale.
-		float pwp					= 1 / (_tk2d_atlas.invOrthoSize * _tk2d_atlas.halfTargetHeight) * skData.scale;
-		att.x						= _x * pwp;
-		att.y						= _y * pwp;
+		float unitsPerPixel			= 1 / (_tk2d_atlas.invOrthoSize * _tk2d_atlas.halfTargetHeight) * skData.scale;
+		att.x						= _x * unitsPerPixel;
+		att.y						= _y * unitsPerPixel;
 
 		att.scaleX					= _scaleX;
 		att.scaleY					= _scaleY;
 		att.rotation				= _rotation;
 
-		att.width					= _width * pwp;
-		att.height					= _height * pwp;
+		att.width					= _width * unitsPerPixel;
+		att.height					= _height * unitsPerPixel;
 
 		att.UpdateOffset();
 
@@ -485,10 +485,10 @@ public class SpinePerson : MonoBehaviour
 
 		bones						= spine_anim.skeleton.Bones;
 		int count					= bones.Count;
-		Dictionary<string,Bone>	bd	= new Dictionary<string, Bone>();
+		Dictionary<string,Bone>	named_bones	= new Dictionary<string, Bone>();
 		for(int i=0;i<count;i++)
 		{
-			bd.Add(bones[i].Data.Name, bones[i]);
+			named_bones.Add(bones[i].Data.Name, bones[i]);
 		}
 		
 		for(int ic=0;ic<light_prefabs.Count;ic++)
@@ -496,16 +496,16 @@ public class SpinePerson : MonoBehaviour
 			SpinePersonEffect	eft		= light_prefabs[ic];
 			if(eft != null && eft.light_prefab != null)
 			{
-				GameObject			obj		= eft.light = GameObject.Instantiate(eft.light_prefab) as GameObject;
-				obj.transform.parent		= transform;
+				GameObject			light_obj	= eft.light = GameObject.Instantiate(eft.light_prefab) as GameObject;
+				light_obj.transform.parent	= transform;
 
-				if(bd.ContainsKey(eft.bone_name))
+				if(named_bones.ContainsKey(eft.bone_name))
 				{
-					eft.bone				= bd[eft.bone_name];
+					eft.bone				= named_bones[eft.bone_name];
 					eft.bone_id				= bones.IndexOf(eft.bone);
 				}
 
-				eft.scale	= obj.transform.localScale;
+				eft.scale	= light_obj.transform.localScale;
 				eft.update(transform);
 			}
 		}
@@ -667,8 +667,7 @@ public class SpinePerson : MonoBehaviour
 		{
 			walk_step_time	= walk_step_start + Time.time;
 			
-			AnyFnc_f	b_f	= new AnyFnc_f(fs);
-			AnyFnc			+= b_f;
+			AnyFnc			+= playWalkSound;
 		}
 
 		shield_cd			= shield_speed;
@@ -676,8 +675,7 @@ public class SpinePerson : MonoBehaviour
 		
 		if(game_group == (int)BotGroups.player)
 		{
-			HealthEvent_f	b_f	= new HealthEvent_f(ft);
-			healthEvent			+= b_f;
+			healthEvent			+= updateHealthBar;
 
 			GameLevel.self.setLineBarState(this, health_bar, health / max_health, 7);
 
@@ -732,10 +730,10 @@ public class SpinePerson : MonoBehaviour
 			// listener then removes itself.
 			for(int c=strikes.Count, i=0;i<c;i++)
 			{
-				StrikeData	dStr	= strikes[i];
-				if(dStr.strike_if == 1)
+				StrikeData	strike	= strikes[i];
+				if(strike.strike_if == 1)
 				{
-					float _health		= this.health * dStr.strike_f_data;
+					float _health		= this.health * strike.strike_f_data;
 					int	type_num		= i;
 					
 					HealthEvent_f	_health_f	= null;
@@ -800,14 +798,14 @@ public class SpinePerson : MonoBehaviour
 					combo_flag		= true;
 					mol_combo_max++;
 					mol_combo_st	= mol_combo_max;
-					SpinePersonWeapon	wd	= new SpinePersonWeapon();
-					wd.combo_pers1			= 1;
-					wd.combo_pers2			= 0;
-					wd.type					= 1;
-					wd.combo_fx1			= attack_effect.gameObject;
-					wd.combo_time1			= pois_time;
-					wd.combo_dmg2			= 0;
-					weapons.Add(wd);
+					SpinePersonWeapon	combo_weapon	= new SpinePersonWeapon();
+					combo_weapon.combo_pers1	= 1;
+					combo_weapon.combo_pers2	= 0;
+					combo_weapon.type		= 1;
+					combo_weapon.combo_fx1	= attack_effect.gameObject;
+					combo_weapon.combo_time1	= pois_time;
+					combo_weapon.combo_dmg2	= 0;
+					weapons.Add(combo_weapon);
 					attack_effect			= null;
 					pois_time				= 0;
 				}
@@ -925,9 +923,9 @@ public class SpinePerson : MonoBehaviour
 								
 								_wait_f		= (_time_val) =>
 								{
-									bool	_q1		= _summoner == null || _summoner.dead;
+									bool	_summoner_gone	= _summoner == null || _summoner.dead;
 
-									if(!_q1 && _summoner.spine_anim.timeScale == 0)
+									if(!_summoner_gone && _summoner.spine_anim.timeScale == 0)
 									{
 										_need_time	+= Time.deltaTime;
 										return;
@@ -935,7 +933,7 @@ public class SpinePerson : MonoBehaviour
 
 									if(_need_time <= _time_val)
 									{
-										if(!_q1)
+										if(!_summoner_gone)
 										{
 											if(!_summ_data.complite)
 											{
@@ -1036,7 +1034,7 @@ public class SpinePerson : MonoBehaviour
 		bool				_custom		= _summ_data.custom_event;
 		float				_custom_data= _summ_data.custom_data;
 
-		float				_utility_data	= 0;
+		float				_shared_health_pool	= 0;
 		
 		// to_battle makes the summoner itself join melee after to_battle_time. Its strike rect
 		// shrinks to its body, and it switches to the simple cycle.
@@ -1075,16 +1073,16 @@ public class SpinePerson : MonoBehaviour
 			// In the non-custom health variant, all summoned units share one pool: the sum of
 			// health × custom_data. For example, three 10-health units with custom_data 0.5 give a
 			// pool of 15 damage before the next step.
-			_utility_data				+= _pers.health		* _custom_data;
+			_shared_health_pool			+= _pers.health		* _custom_data;
 			count_event++;
 			GameLevel.AnyFnc_f		_wait_f		= null;
 
 			_wait_f			= (_time_val) =>
 			{
-				bool	_q1	= _summoner == null || _summoner.dead;
+				bool	_summoner_gone	= _summoner == null || _summoner.dead;
 
 				// The countdown is paused while the summoner is frozen.
-				if(!_q1 && _summoner.spine_anim.timeScale == 0)
+				if(!_summoner_gone && _summoner.spine_anim.timeScale == 0)
 				{
 					return;
 				}
@@ -1120,14 +1118,14 @@ public class SpinePerson : MonoBehaviour
 
 											_wait_f3		= (_time_val3) =>
 											{
-												bool		_q2		= _summoner == null || _summoner.dead;
+												bool		_summoner_gone	= _summoner == null || _summoner.dead;
 
-												if(!_q2 && _summoner.spine_anim.timeScale == 0)
+												if(!_summoner_gone && _summoner.spine_anim.timeScale == 0)
 												{
 													return;
 												}
 												
-												if(!_q2)
+												if(!_summoner_gone)
 												{
 													if(!_next.complite)
 													{
@@ -1178,14 +1176,14 @@ public class SpinePerson : MonoBehaviour
 
 										_wait_f3		= (_time_val3) =>
 										{
-											bool		_q2		= _summoner == null || _summoner.dead;
+											bool		_summoner_gone	= _summoner == null || _summoner.dead;
 
-											if(!_q2 && _summoner.spine_anim.timeScale == 0)
+											if(!_summoner_gone && _summoner.spine_anim.timeScale == 0)
 											{
 												return;
 											}
 											
-											if(!_q2)
+											if(!_summoner_gone)
 											{
 												if(!_next.complite)
 												{
@@ -1230,14 +1228,14 @@ public class SpinePerson : MonoBehaviour
 
 											_wait_f3		= (_time_val3) =>
 											{
-												bool		_q2		= _summoner == null || _summoner.dead;
+												bool		_summoner_gone	= _summoner == null || _summoner.dead;
 
-												if(!_q2 && _summoner.spine_anim.timeScale == 0)
+												if(!_summoner_gone && _summoner.spine_anim.timeScale == 0)
 												{
 													return;
 												}
 												
-												if(!_q2)
+												if(!_summoner_gone)
 												{
 													if(!_next.complite)
 													{
@@ -1270,8 +1268,8 @@ public class SpinePerson : MonoBehaviour
 								
 								_health_f			= (_last_hp, _now_hp, _damage) =>
 								{
-									_utility_data			-= _last_hp - _now_hp;
-									if(_utility_data <= 0)
+									_shared_health_pool		-= _last_hp - _now_hp;
+									if(_shared_health_pool <= 0)
 									{
 										if(!_next.complite && _summoner != null && _now_hp > 0)
 										{
@@ -1279,14 +1277,14 @@ public class SpinePerson : MonoBehaviour
 
 											_wait_f3		= (_time_val3) =>
 											{
-												bool		_q2		= _summoner == null || _summoner.dead;
+												bool		_summoner_gone	= _summoner == null || _summoner.dead;
 
-												if(!_q2 && _summoner.spine_anim.timeScale == 0)
+												if(!_summoner_gone && _summoner.spine_anim.timeScale == 0)
 												{
 													return;
 												}
 												
-												if(!_q2)
+												if(!_summoner_gone)
 												{
 													if(!_next.complite)
 													{
@@ -1347,9 +1345,7 @@ public class SpinePerson : MonoBehaviour
 
 		if(shield_prefab != null && _visible)
 		{
-			GameObject shieldd		= GameObject.Instantiate(shield_prefab.gameObject) as GameObject;
-			
-			shield		= shieldd.GetComponent<SpinePerson>();
+			shield		= (GameObject.Instantiate(shield_prefab.gameObject) as GameObject).GetComponent<SpinePerson>();
 			shield.transform.parent		= transform;
 			shield.transform.localPosition	= Vector3.zero;
 
@@ -1764,19 +1760,19 @@ public class SpinePerson : MonoBehaviour
 
 					if(alt_effect.GetComponent<ArrowBullet>() != null)
 					{
-						GameObject	_fog = GameObject.Instantiate(alt_effect.gameObject) as GameObject;
-						ArrowBullet	_fog_effect = _fog.GetComponent<ArrowBullet>();
-						Vector3		_dust_pos	= new Vector3(strike_rect.xMin + transform.position.x, strike_rect.center.y + transform.position.y, 2.5f);
+						GameObject	_arrow_obj = GameObject.Instantiate(alt_effect.gameObject) as GameObject;
+						ArrowBullet	_arrow = _arrow_obj.GetComponent<ArrowBullet>();
+						Vector3		_shot_pos	= new Vector3(strike_rect.xMin + transform.position.x, strike_rect.center.y + transform.position.y, 2.5f);
 
-						_fog_effect.now_x = _dust_pos.x;
-						_fog_effect.now_y = _fog_effect.start_y = _dust_pos.y;
+						_arrow.now_x = _shot_pos.x;
+						_arrow.now_y = _arrow.start_y = _shot_pos.y;
 
-						_fog_effect.transform.position = _dust_pos;
+						_arrow.transform.position = _shot_pos;
 						
-						_fog_effect.shooter	= this;
+						_arrow.shooter		= this;
 						
-						_fog_effect.end_x			= GameLevel.player.now_x;
-						_fog_effect.distance		= _fog_effect.now_x - GameLevel.player.now_x;
+						_arrow.end_x				= GameLevel.player.now_x;
+						_arrow.distance				= _arrow.now_x - GameLevel.player.now_x;
 					}
 					else
 					{
@@ -1940,16 +1936,16 @@ public class SpinePerson : MonoBehaviour
 				{
 					event_anim_f	= null;
 					
-					GameObject	_fog = GameObject.Instantiate(alt_effect.gameObject) as GameObject;
-					FireBall	_fog_effect = _fog.GetComponent<FireBall>();
-					Vector3		_dust_pos	= new Vector3(strike_rect.center.x + transform.position.x, strike_rect.center.y + transform.position.y, 2.5f);
+					GameObject	_ball_obj = GameObject.Instantiate(alt_effect.gameObject) as GameObject;
+					FireBall	_ball = _ball_obj.GetComponent<FireBall>();
+					Vector3		_shot_pos	= new Vector3(strike_rect.center.x + transform.position.x, strike_rect.center.y + transform.position.y, 2.5f);
 
-					_fog_effect.now_x = _dust_pos.x;
-					_fog_effect.now_y = _dust_pos.y;
+					_ball.now_x = _shot_pos.x;
+					_ball.now_y = _shot_pos.y;
 
-					_fog_effect.transform.position = _dust_pos;
+					_ball.transform.position = _shot_pos;
 					
-					_fog_effect.shooter	= this;
+					_ball.shooter		= this;
 
 					strike_rect = new Rect(body_rect);
 					fight_size = strike_rect.xMin;
@@ -2035,8 +2031,7 @@ public class SpinePerson : MonoBehaviour
 			}
 		}
 		
-		SpinePerson	_who		= this;
-		float		_count		= 0;
+		float		_elapsed		= 0;
 		
 		AnyFnc_f	_pois_f		= null;
 		
@@ -2064,12 +2059,12 @@ public class SpinePerson : MonoBehaviour
 			
 			// Damage ticks every l_pois_int seconds, read each tick, so a refreshed dose takes
 			// effect without restarting the ticker.
-			_count				+= Time.deltaTime;
-			if(_count >= _target.l_pois_int[_name])
+			_elapsed			+= Time.deltaTime;
+			if(_elapsed >= _target.l_pois_int[_name])
 			{
 				if(_target != null && !GameLevel.level_done)	
 				{
-					attackTo(_target, -1, _target.l_pois_damage[_name], null, _who);
+					attackTo(_target, -1, _target.l_pois_damage[_name], null, this);
 					
 					if(_target.dead)
 					{
@@ -2087,7 +2082,7 @@ public class SpinePerson : MonoBehaviour
 						}
 					}
 				}
-				_count					= 0;
+				_elapsed				= 0;
 			}
 		};
 
@@ -2112,26 +2107,25 @@ public class SpinePerson : MonoBehaviour
 	public void simplePeriodDamage(SpinePerson _target, float _dmg, float _time, float _interval)
 	{
 		
-		SpinePerson	_who	= this;
-		float		_count	= 0;
+		float		_elapsed	= 0;
 		_time				+= Time.time;
 		
 		AnyFnc_f	_pois_f	= null;
 		
 		_pois_f		= (float _time_val) =>
 		{
-			_count		+= Time.deltaTime;
+			_elapsed	+= Time.deltaTime;
 			
 			if(_time <= _time_val)
 			{
 				_target.AnyFnc		-= _pois_f;
 			}
 			
-			if(_count >= _interval)
+			if(_elapsed >= _interval)
 			{
 				if(_target != null && !GameLevel.level_done)	
 				{
-					attackTo(_target, -1, _dmg, null, _who);
+					attackTo(_target, -1, _dmg, null, this);
 					
 					// A target killed while in pain dies when the pain animation ends instead of
 					// cutting it short.
@@ -2151,7 +2145,7 @@ public class SpinePerson : MonoBehaviour
 						}
 					}
 				}
-				_count					= 0;
+				_elapsed				= 0;
 			}
 		};
 		_target.AnyFnc		+= _pois_f;
@@ -2459,8 +2453,8 @@ public class SpinePerson : MonoBehaviour
 
 					if(right_x <= GameLevel.player.right_x)
 					{
-						float	_str_damage	= fight_damage;
-						float	_str_power	= fight_power;
+						float	_save_damage	= fight_damage;
+						float	_save_power	= fight_power;
 						
 						fight_damage		= jerk_damage;
 						fight_power			= jerk_power;
@@ -2527,8 +2521,8 @@ public class SpinePerson : MonoBehaviour
 
 						as_simple			= true;
 						
-						fight_damage		= _str_damage;
-						fight_power			= _str_power;
+						fight_damage		= _save_damage;
+						fight_power			= _save_power;
 					}
 				}
 			}
@@ -2610,16 +2604,16 @@ public class SpinePerson : MonoBehaviour
 				{
 					event_anim_f	= null;
 					
-					GameObject	_fog = GameObject.Instantiate(attack_effect.gameObject) as GameObject;
-					FireBall	_fog_effect = _fog.GetComponent<FireBall>();
-					Vector3		_dust_pos	= new Vector3(strike_rect.center.x + transform.position.x, strike_rect.center.y + transform.position.y, 2.5f);
+					GameObject	_ball_obj = GameObject.Instantiate(attack_effect.gameObject) as GameObject;
+					FireBall	_ball = _ball_obj.GetComponent<FireBall>();
+					Vector3		_shot_pos	= new Vector3(strike_rect.center.x + transform.position.x, strike_rect.center.y + transform.position.y, 2.5f);
 
-					_fog_effect.now_x = _dust_pos.x;
-					_fog_effect.now_y = _dust_pos.y;
+					_ball.now_x = _shot_pos.x;
+					_ball.now_y = _shot_pos.y;
 
-					_fog_effect.transform.position = _dust_pos;
+					_ball.transform.position = _shot_pos;
 					
-					_fog_effect.shooter	= this;
+					_ball.shooter		= this;
 				};
 				
 				end_group_f				= (_any_o) =>
@@ -3039,8 +3033,8 @@ public class SpinePerson : MonoBehaviour
 			
 			if(rip != null)
 			{
-				GameObject 		_fog = GameObject.Instantiate(rip.gameObject) as GameObject;
-				SpinePerson		_rip = _fog.GetComponent<SpinePerson>();
+				GameObject 		_rip_obj = GameObject.Instantiate(rip.gameObject) as GameObject;
+				SpinePerson		_rip = _rip_obj.GetComponent<SpinePerson>();
 	
 				_rip.transform.position			= transform.position;
 				
@@ -3298,12 +3292,12 @@ public class SpinePerson : MonoBehaviour
 	
 	
 	/// <summary>
-	/// _hack replays the animation without a new strike id or hit window. It is used to show a
+	/// _anim_only replays the animation without a new strike id or hit window. It is used to show a
 	/// strike that must not hit again.
 	/// </summary>
-	public void startJerk(bool _hack = false)
+	public void startJerk(bool _anim_only = false)
 	{
-		if(!_hack)
+		if(!_anim_only)
 		{
 			strike_id		= gl_strike_id;
 			gl_strike_id++;
@@ -3326,7 +3320,7 @@ public class SpinePerson : MonoBehaviour
 		anim_state				= "attack";
 		startAnimGroup(jerk_anim_id);
 		
-		if(!_hack)
+		if(!_anim_only)
 		{
 			attack_flag	= true;
 			combo_flag	= true;
@@ -3411,29 +3405,29 @@ public class SpinePerson : MonoBehaviour
 
 			float			_who_right	= 0;
 			bool			_skip		= false;
-			bool			_who_ok		= false;
+			bool			_is_enemy	= false;
 			
 			if(_pers != null)
 			{
 				
 				_who_right				= _pers.right_x;
 				
-				_who_ok					= game_group != _pers.game_group;
+				_is_enemy				= game_group != _pers.game_group;
 
-				if(_who_ok)
+				if(_is_enemy)
 				{
 					// The slot index is the distance in tenths, truncated. An enemy 0.47 away goes
 					// to slot 4, and one 3 away is appended because the list is shorter than 30.
 					// Later inserts shift earlier entries, so the order is approximate, not
 					// sorted.
-					int		y_id		= (int)(Mathf.Abs(_pers.now_x - now_x) * 10f);
-					if(y_id >= hit_minor.Count)
+					int		_dist_slot	= (int)(Mathf.Abs(_pers.now_x - now_x) * 10f);
+					if(_dist_slot >= hit_minor.Count)
 					{
 						hit_minor.Add(_pers);
 					}
 					else
 					{
-						hit_minor.Insert(y_id, _pers);
+						hit_minor.Insert(_dist_slot, _pers);
 					}
 				}
 
@@ -3478,7 +3472,7 @@ public class SpinePerson : MonoBehaviour
 				}
 			}
 			
-			if(_who_ok && _who_right <= 0.03f)
+			if(_is_enemy && _who_right <= 0.03f)
 			{
 				if(_skip)
 				{
@@ -3691,16 +3685,16 @@ public class SpinePerson : MonoBehaviour
 
 								float		_time		= Time.time + _current_wep.combo_time1 + _current_wep.combo_dmg2;
 
-								AnyFnc_f	_pois_f	= null;
+								AnyFnc_f	_slow_f	= null;
 								
-								_pois_f		= (float _time_val) =>
+								_slow_f		= (float _time_val) =>
 								{
 									_pers.speed_scale			= 0.25f;
 									_pers.spine_anim.timeScale	= 0.25f;
 									
 									if(_time <= _time_val || _pers.dead)
 									{
-										_pers.AnyFnc		-= _pois_f;
+										_pers.AnyFnc		-= _slow_f;
 										
 										_pers.spine_anim.timeScale	= _pers.anim_speed;
 										_pers.speed_scale			= 1f;
@@ -3715,7 +3709,7 @@ public class SpinePerson : MonoBehaviour
 									}
 								};
 								
-								_pers.AnyFnc		+= _pois_f;
+								_pers.AnyFnc		+= _slow_f;
 							}
 							
 							// The first combo_pers2 targets are frozen for combo_dmg2 seconds. The
@@ -3764,16 +3758,16 @@ public class SpinePerson : MonoBehaviour
 
 								float		_time		= Time.time + _current_wep.combo_dmg2;
 
-								AnyFnc_f	_pois_f	= null;
+								AnyFnc_f	_freeze_f	= null;
 								
-								_pois_f			= (float _time_val) =>
+								_freeze_f		= (float _time_val) =>
 								{
 									_pers.speed_scale			= 0f;
 									_pers.spine_anim.timeScale	= 0f;
 
 									if(_time <= _time_val || _pers.dead)
 									{
-										_pers.AnyFnc		-= _pois_f;
+										_pers.AnyFnc		-= _freeze_f;
 										
 										_pers.spine_anim.timeScale	= _pers.anim_speed;
 										_pers.speed_scale			= _pers.anim_speed;
@@ -3792,7 +3786,7 @@ public class SpinePerson : MonoBehaviour
 									}
 								};
 								
-								_pers.AnyFnc		+= _pois_f;
+								_pers.AnyFnc		+= _freeze_f;
 							}
 						}
 					}
@@ -4067,20 +4061,20 @@ public class SpinePerson : MonoBehaviour
 
 			wait_anim					= null;
 
-			Spine.Animation	_anim2;
+			Spine.Animation	_anim;
 
 			// Player attacks always play the current weapon's animation, whatever clip the group
 			// lists, so switching weapons changes the swing.
 			if(game_group == (int)BotGroups.player && anim_state == "attack")
 			{
-				_anim2	= anim_now.animation	= spine_anim.skeleton.Data.animations[weapon_anim_id];
+				_anim	= anim_now.animation	= spine_anim.skeleton.Data.animations[weapon_anim_id];
 			}
 			else
 			{
-				_anim2					= anim_now.animation;
-				if(_anim2 == null)
+				_anim					= anim_now.animation;
+				if(_anim == null)
 				{
-					_anim2				= anim_now.animation					= spine_anim.skeleton.Data.animations[anim_now.anim_ind];
+					_anim				= anim_now.animation					= spine_anim.skeleton.Data.animations[anim_now.anim_ind];
 				}
 			}
 			
@@ -4090,7 +4084,7 @@ public class SpinePerson : MonoBehaviour
 				spine_anim.state.Start		= startAnim;
 			
 
-				spine_anim.state.SetAnimation (0, _anim2, false);
+				spine_anim.state.SetAnimation (0, _anim, false);
 				spine_anim.skeleton.SetToSetupPose();
 			
 			return true;
@@ -4187,7 +4181,7 @@ public class SpinePerson : MonoBehaviour
 	/// <summary>
 	/// Footstep sound every walk_snd_time seconds while running.
 	/// </summary>
-	private void fs(float _time_val)
+	private void playWalkSound(float _time_val)
     {
         if (anim_state == "run" && walk_step_time <= _time_val)
         {
@@ -4199,7 +4193,7 @@ public class SpinePerson : MonoBehaviour
 	/// <summary>
 	/// Redraws the player's health bar after each change.
 	/// </summary>
-	private void ft(float _last_hp, float _now_hp, float _damage)
+	private void updateHealthBar(float _last_hp, float _now_hp, float _damage)
 	{
 		GameLevel.self.setLineBarState(this, health_bar, health / max_health, 7);
 	}

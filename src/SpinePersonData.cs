@@ -230,8 +230,7 @@ public class SpinePersonEffect
                 rot.eulerAngles = eul + rotation;
                 light.transform.rotation = rot;
                 // Here pivot turns with the light; in the other branch it is added unrotated.
-                Vector3 p_load = rot * pivot;
-                _pos = _pos + _transform.position + p_load;
+                _pos = _pos + _transform.position + rot * pivot;
                 if (!z_free)
                     _pos.z = LightSprite.Z;
                 light.transform.position = _pos;
