@@ -252,8 +252,7 @@ public class GameLevel : MonoBehaviour
         // thrown away, because last_time is still moved to now below.
         if (Application.loadedLevelName != "game_level" || level_done || player_dead || TimePause.isAnyPauseActive)
         {
-            TimeSpan _delta_times = _now - last_time;
-            double _delta_time_seconds = _delta_times.TotalSeconds;
+            double _delta_time_seconds = (_now - last_time).TotalSeconds;
 
             double _last_count = diamonds;
 
@@ -314,18 +313,18 @@ public class GameLevel : MonoBehaviour
     {
         if (Application.loadedLevelName == "main_menu")
         {
-            GameObject _menu_win = GameObject.Find("timer_bg");
-            if (_menu_win == null)
+            GameObject _timer_bg = GameObject.Find("timer_bg");
+            if (_timer_bg == null)
             {
                 return;
             }
             // Seconds left until the next whole gem. Example: 3.25 gems leaves 0.75 of 900 s,
             // which is 675 s and shows as 11:15.
-            double _am_part = (1d - (diamonds - (int)diamonds)) * diamond_time;
-            diamonds_timer = TimeSpan.FromSeconds(_am_part);
+            double _next_gem_seconds = (1d - (diamonds - (int)diamonds)) * diamond_time;
+            diamonds_timer = TimeSpan.FromSeconds(_next_gem_seconds);
 
-            TextAreaMesh _diamonds = _menu_win.transform.Find("dmnds_tf").GetComponent<TextAreaMesh>();
-            TextAreaMesh _diamonds_tf = _menu_win.transform.Find("timer_tf").GetComponent<TextAreaMesh>();
+            TextAreaMesh _diamonds = _timer_bg.transform.Find("dmnds_tf").GetComponent<TextAreaMesh>();
+            TextAreaMesh _timer_tf = _timer_bg.transform.Find("timer_tf").GetComponent<TextAreaMesh>();
             _diamonds.text = (int)diamonds + string.Empty;
             _diamonds.updateTextOnly();
 
@@ -333,13 +332,13 @@ public class GameLevel : MonoBehaviour
             // text is blanked.
             if (diamonds_timer.TotalSeconds != diamond_time)
             {
-                _diamonds_tf.text = string.Format("{0:00}:{1:00}", diamonds_timer.Minutes, diamonds_timer.Seconds);
+                _timer_tf.text = string.Format("{0:00}:{1:00}", diamonds_timer.Minutes, diamonds_timer.Seconds);
             }
             else
             {
-                _diamonds_tf.text = string.Empty;
+                _timer_tf.text = string.Empty;
             }
-            _diamonds_tf.updateTextOnly();
+            _timer_tf.updateTextOnly();
         }
     }
 
@@ -530,8 +529,8 @@ public class GameLevel : MonoBehaviour
         player_mol = m_camera.transform.Find("Anchor (UpperLeft)/molot_combo").gameObject;
         player_dmnds = m_camera.transform.Find("Anchor (UpperLeft)/diamond").gameObject;
 
-        GameObject lev_sgin = (GameObject)Instantiate(level_skin);
-        SpinePerson.ground = FireBall.ground = lev_sgin.transform.Find("ground").GetComponent<LayerAnimator>();
+        GameObject _level_skin = (GameObject)Instantiate(level_skin);
+        SpinePerson.ground = FireBall.ground = _level_skin.transform.Find("ground").GetComponent<LayerAnimator>();
         DarkMask _mask = m_camera.transform.Find("dark").GetComponent<DarkMask>();
         _mask.rescale();
 
@@ -555,9 +554,9 @@ public class GameLevel : MonoBehaviour
             LevelStageData _st = stages[_i];
             for (int _j = 0, _end2 = _st.persons.Count; _j < _end2; ++_j)
             {
-                GamePersData _pers_st = _st.persons[_j];
-                SpinePerson _pers_reg = Resources.Load<PersRes>("Persons/" + _pers_st.asset_name).prefab;
-                checkInstancePerson(_pers_reg);
+                GamePersData _pers_data = _st.persons[_j];
+                SpinePerson _pers_prefab = Resources.Load<PersRes>("Persons/" + _pers_data.asset_name).prefab;
+                checkInstancePerson(_pers_prefab);
             }
         }
 
@@ -573,11 +572,11 @@ public class GameLevel : MonoBehaviour
     {
         for (int _i = 0, _end = _pers.summon.Count; _i < _end; ++_i)
         {
-            SummonerData _st = _pers.summon[_i];
-            for (int _j = 0, _end2 = _st.summoned.Count; _j < _end2; ++_j)
+            SummonerData _summon = _pers.summon[_i];
+            for (int _j = 0, _end2 = _summon.summoned.Count; _j < _end2; ++_j)
             {
-                SpinePerson _pers_st = _st.summoned[_j];
-                checkInstancePerson(_pers_st);
+                SpinePerson _summoned = _summon.summoned[_j];
+                checkInstancePerson(_summoned);
             }
         }
         if (!pre_l_pers.Contains(_pers))
@@ -663,14 +662,14 @@ public class GameLevel : MonoBehaviour
     /// </summary>
     void setLineBars()
     {
-        Vector3 _hp_pos = player_hp.transform.position;
-        float _hp_delta = 0.48f;
-        _hp_pos.y -= _hp_delta;
-        _hp_delta = 0.55f;
-        player_sw.transform.position = _hp_pos;
+        Vector3 _bar_pos = player_hp.transform.position;
+        float _bar_step = 0.48f;
+        _bar_pos.y -= _bar_step;
+        _bar_step = 0.55f;
+        player_sw.transform.position = _bar_pos;
         if (can_use[0] && !player_dead && player.sw_combo_max >= 0)
         {
-            _hp_pos.y -= _hp_delta;
+            _bar_pos.y -= _bar_step;
             player_sw.SetActive(true);
         }
         else
@@ -678,11 +677,11 @@ public class GameLevel : MonoBehaviour
             player_sw.SetActive(false);
         }
 
-        _hp_delta = 0.52f;
-        player_mol.transform.position = _hp_pos;
+        _bar_step = 0.52f;
+        player_mol.transform.position = _bar_pos;
         if (can_use[1] && !player_dead && player.mol_combo_max >= 0)
         {
-            _hp_pos.y -= _hp_delta;
+            _bar_pos.y -= _bar_step;
             player_mol.SetActive(true);
         }
         else
@@ -690,9 +689,9 @@ public class GameLevel : MonoBehaviour
             player_mol.SetActive(false);
         }
 
-        _hp_delta = 0.52f;
-        player_dmnds.transform.position = _hp_pos;
-        _hp_pos.y -= _hp_delta;
+        _bar_step = 0.52f;
+        player_dmnds.transform.position = _bar_pos;
+        _bar_pos.y -= _bar_step;
     }
 
     /// <summary>
@@ -919,8 +918,7 @@ public class GameLevel : MonoBehaviour
         // collected.
         _box.jerk_damage = _prize;
         
-        System.Array _values = Enum.GetValues(typeof(PrizeBoxTypes));
-        foreach (PrizeBoxTypes _box_type in _values)
+        foreach (PrizeBoxTypes _box_type in Enum.GetValues(typeof(PrizeBoxTypes)))
         {
             if (_box_type != _icon)
             {
@@ -1288,12 +1286,12 @@ public class GameLevel : MonoBehaviour
         {
             return;
         }
-        GameObject _fire_obj = (GameObject)GameObject.Instantiate(berserk_fx.gameObject);
-        SpinePerson _fire_pers = _fire_obj.GetComponent<SpinePerson>();
-        _fire_pers.transform.parent = player.transform;
-        _fire_pers.transform.localPosition = Vector3.zero;
-        _fire_pers.startRun();
-        SpinePersonEffect _eff = SpinePerson.addEffect(player, _fire_obj, berserk_time);
+        GameObject _berserk_obj = (GameObject)GameObject.Instantiate(berserk_fx.gameObject);
+        SpinePerson _berserk_pers = _berserk_obj.GetComponent<SpinePerson>();
+        _berserk_pers.transform.parent = player.transform;
+        _berserk_pers.transform.localPosition = Vector3.zero;
+        _berserk_pers.startRun();
+        SpinePersonEffect _eff = SpinePerson.addEffect(player, _berserk_obj, berserk_time);
         _eff.z_free = true;
         _eff.pivot = Vector3.zero;
         player.shieldON(berserk_time, false);
@@ -1370,12 +1368,12 @@ public class GameLevel : MonoBehaviour
                                 // The burn effect is removed on the bot's own timer, which is
                                 // compared to Time.time, or when the bot dies.
                                 float _time = Time.time + fire_rain_time;
-                                SpinePerson.AnyFnc_f _pois_f = null;
-                                _pois_f = delegate(float _time_val)
+                                SpinePerson.AnyFnc_f _burn_f = null;
+                                _burn_f = delegate(float _time_val)
                                 {
                                     if (_time <= _time_val || _pers.dead)
                                     {
-                                        _pers.AnyFnc -= _pois_f;
+                                        _pers.AnyFnc -= _burn_f;
                                         Destroy(_pers_fx.light);
                                         if (_pers.light_prefabs.Contains(_pers_fx))
                                         {
@@ -1383,7 +1381,7 @@ public class GameLevel : MonoBehaviour
                                         }
                                     }
                                 };
-                                _pers.AnyFnc += _pois_f;
+                                _pers.AnyFnc += _burn_f;
                             }
                         }
                     }
@@ -1425,8 +1423,8 @@ public class GameLevel : MonoBehaviour
                             if (_pers.game_group != (int)BotGroups.player && !ice_rain_dict.ContainsKey(_pers))
                             {
                                 ice_rain_dict.Add(_pers, 0);
-                                GameObject _fire_obj = (GameObject)GameObject.Instantiate(freeze_fx.gameObject);
-                                SpinePersonEffect _pers_fx = SpinePerson.addEffect(_pers, _fire_obj);
+                                GameObject _freeze_obj = (GameObject)GameObject.Instantiate(freeze_fx.gameObject);
+                                SpinePersonEffect _pers_fx = SpinePerson.addEffect(_pers, _freeze_obj);
                                 _pers_fx.pivot = Vector3.zero;
                                 _pers_fx.pivot.z = -0.5f;
                                 _pers_fx.z_free = true;
@@ -1436,8 +1434,8 @@ public class GameLevel : MonoBehaviour
                                 _pers.spine_anim.timeScale = 0.25f;
 
                                 float _time = Time.time + ice_wv_time;
-                                SpinePerson.AnyFnc_f _pois_f = null;
-                                _pois_f = delegate(float _time_val)
+                                SpinePerson.AnyFnc_f _slow_f = null;
+                                _slow_f = delegate(float _time_val)
                                 {
                                     // Reapplies the slow every tick in case anything else raised
                                     // the speed while frozen.
@@ -1448,7 +1446,7 @@ public class GameLevel : MonoBehaviour
                                     }
                                     if (_time <= _time_val || _pers.dead)
                                     {
-                                        _pers.AnyFnc -= _pois_f;
+                                        _pers.AnyFnc -= _slow_f;
                                         _pers.spine_anim.timeScale = _pers.anim_speed;
                                         _pers.speed_scale = 1f;
                                         Destroy(_pers_fx.light);
@@ -1458,7 +1456,7 @@ public class GameLevel : MonoBehaviour
                                         }
                                     }
                                 };
-                                _pers.AnyFnc += _pois_f;
+                                _pers.AnyFnc += _slow_f;
 
                             }
                         }
@@ -1475,7 +1473,7 @@ public class GameLevel : MonoBehaviour
     /// </summary>
     public void startStorm()
     {
-        float _int = 0f;
+        float _strike_num = 0f;
         AudioClip _thunder_snd = GameObject.Find("tk2dCamera/Anchor (UpperRight)/lighting").GetComponent<AttackButton>().act_sound;
         for (int _i = 0; _i < battle_objects.Count; _i++)
         {
@@ -1487,18 +1485,18 @@ public class GameLevel : MonoBehaviour
                 {
                     if (_pers.game_group != (int)BotGroups.player)
                     {
-                        float _wait = storm_int * _int;
+                        float _wait = storm_int * _strike_num;
                         attackStorm(_wait, _pers);
-                        if ((int)(_int / 2) * 2 == _int)
+                        if ((int)(_strike_num / 2) * 2 == _strike_num)
                         {
                             SoundTrack.PlaySound(_thunder_snd, snd_fx_vol, UnityEngine.Random.Range(0.9f, 1.1f), 0f, _wait);
                         }
-                        _int++;
+                        _strike_num++;
                     }
                 }
             }
         }
-        startScreenShake(storm_int * _int + .5f, .5f);
+        startScreenShake(storm_int * _strike_num + .5f, .5f);
     }
 
     private void attackStorm(float _time, SpinePerson _pers)
@@ -1804,13 +1802,12 @@ public class GameLevel : MonoBehaviour
             savePlayerData();
             player.dead = true;
 
-            UnityEngine.Object _win_obj = Resources.Load("win_win");
-            GameObject _win_pr = _win_obj as GameObject;
+            GameObject _win_pr = Resources.Load("win_win") as GameObject;
             GameObject _win = GameObject.Instantiate(_win_pr, _win_pr.transform.position, _win_pr.transform.rotation) as GameObject;
-            BoxCollider2D _win_ch = _win.collider2D as BoxCollider2D;
-            Vector2 _win_box_size = _win_ch.size;
+            BoxCollider2D _win_collider = _win.collider2D as BoxCollider2D;
+            Vector2 _win_box_size = _win_collider.size;
             _win_box_size.x *= screen_ratio;
-            _win_ch.size = _win_box_size;
+            _win_collider.size = _win_box_size;
             SpinePerson _win_anim = _win.transform.Find("animation").GetComponent<SpinePerson>();
             _win_anim.startRun();
             _win_anim.end_group_f = delegate(object _any_o)
@@ -1823,18 +1820,17 @@ public class GameLevel : MonoBehaviour
 
     public static void showBuyWindow()
     {
-        UnityEngine.Object _win_obj = Resources.Load("win_buy");
-        GameObject _win_pr = _win_obj as GameObject;
+        GameObject _win_pr = Resources.Load("win_buy") as GameObject;
         GameObject _win = GameObject.Instantiate(_win_pr, _win_pr.transform.position, _win_pr.transform.rotation) as GameObject;
         Camera _camera = tk2dCamera.Instance.camera;
 
         float _screen_ratio = (_camera.pixelWidth / _camera.pixelHeight) / 1.3333333333f;
 
         GameObject _bl_screen = _win.transform.Find("block_screen").gameObject;
-        BoxCollider2D _win_ch = _win.collider2D as BoxCollider2D;
-        Vector2 _win_box_size = _win_ch.size;
+        BoxCollider2D _win_collider = _win.collider2D as BoxCollider2D;
+        Vector2 _win_box_size = _win_collider.size;
         _win_box_size.x *= _screen_ratio;
-        _win_ch.size = _win_box_size;
+        _win_collider.size = _win_box_size;
 
         Vector3 _bl_scale = _bl_screen.transform.localScale;
         _bl_scale.x *= _screen_ratio;
@@ -1869,13 +1865,12 @@ public class GameLevel : MonoBehaviour
 
     public static void showLossWindow()
     {
-        UnityEngine.Object _win_obj = Resources.Load("LossWin");
-        GameObject _win_pr = _win_obj as GameObject;
+        GameObject _win_pr = Resources.Load("LossWin") as GameObject;
         GameObject _win = GameObject.Instantiate(_win_pr, _win_pr.transform.position, _win_pr.transform.rotation) as GameObject;
-        BoxCollider2D _win_ch = _win.collider2D as BoxCollider2D;
-        Vector2 _win_box_size = _win_ch.size;
+        BoxCollider2D _win_collider = _win.collider2D as BoxCollider2D;
+        Vector2 _win_box_size = _win_collider.size;
         _win_box_size.x *= screen_ratio;
-        _win_ch.size = _win_box_size;
+        _win_collider.size = _win_box_size;
         SpinePerson _win_anim = _win.transform.Find("animation").GetComponent<SpinePerson>();
         _win_anim.startRun();
         _win_anim.end_group_f = delegate(object _any_o)
@@ -1885,15 +1880,14 @@ public class GameLevel : MonoBehaviour
         };
     }
 
-    public void showHelpWindow(int _state)
+    public void showHelpWindow(int _help_id)
 	{
-        UnityEngine.Object _win_obj = Resources.Load("help_" + _state);
-        GameObject _win_pr = _win_obj as GameObject;
+        GameObject _win_pr = Resources.Load("help_" + _help_id) as GameObject;
         GameObject _win = GameObject.Instantiate(_win_pr, _win_pr.transform.position, _win_pr.transform.rotation) as GameObject;
-        BoxCollider2D _win_ch = _win.collider2D as BoxCollider2D;
-        Vector2 _win_box_size = _win_ch.size;
+        BoxCollider2D _win_collider = _win.collider2D as BoxCollider2D;
+        Vector2 _win_box_size = _win_collider.size;
         _win_box_size.x *= screen_ratio;
-        _win_ch.size = _win_box_size;
+        _win_collider.size = _win_box_size;
         // The help window closes itself after 10 real seconds. It counts unscaled time, so it
         // keeps running while paused, and it closes early if its text disappears.
         int _count = 10;
@@ -1922,7 +1916,7 @@ public class GameLevel : MonoBehaviour
         };
         AnyFnc += _wait_f;
         // Marked as seen and saved before showing, so each help window appears only once.
-        help_st[_state] = true;
+        help_st[_help_id] = true;
         savePlayerData(true);
         TimePause.setPause(true, "showBuyWindow");
 	}
