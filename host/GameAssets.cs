@@ -563,10 +563,10 @@ namespace Host
 				data.setValue(pref + "var2", 0);
 				for(int j = 0; j * 3 + 1 < stages[i].Length; j++)
 				{
-					string pref1 = pref + "ps" + j + "_";
-					data.setValue(pref1 + "var10", (string)stages[i][j * 3 + 1]);
-					data.setValue(pref1 + "var2", (float)stages[i][j * 3 + 2]);
-					data.setValue(pref1 + "var5", (int)stages[i][j * 3 + 3]);
+					string pers_pref = pref + "ps" + j + "_";
+					data.setValue(pers_pref + "var10", (string)stages[i][j * 3 + 1]);
+					data.setValue(pers_pref + "var2", (float)stages[i][j * 3 + 2]);
+					data.setValue(pers_pref + "var5", (int)stages[i][j * 3 + 3]);
 				}
 			}
 			data.setValue("level_skin", "skins/forest");

@@ -16,8 +16,7 @@ public class BuyButton : MonoBehaviour {
 
 	void xOnTouchBegan (TouchData _touch_data) {
 		Transform _parent = transform;
-		string _name = name;
-		switch (_name) {
+		switch (name) {
 		case "pause":
 		// Отмена действия при начале проигрывания диалога
 			if (MenuCamera.optWindow != null) return;
@@ -155,12 +154,11 @@ public class BuyButton : MonoBehaviour {
 			break;
 		case "twit":
 			if (GameLevel.twit_done) break;
-			Object _obj = Resources.Load ("twit_image");
-			Texture2D _text = _obj as Texture2D;
+			Texture2D _image = Resources.Load ("twit_image") as Texture2D;
 			transform.parent.Find("block_screen").GetComponent<Collider2D>().enabled = true;
 			transform.parent.Find("block_screen").GetComponent<Renderer>().enabled = true;
-			TwitTest _uptwit = transform.Find("TwitUtil").GetComponent<TwitTest>();
-			TwitTest.Event_f _cbup = (int _err_type) => {
+			TwitTest _twit = transform.Find("TwitUtil").GetComponent<TwitTest>();
+			TwitTest.Event_f _cb_twit = (int _err_type) => {
 				if (_err_type == 0) {
 					GetComponent<Renderer>().enabled = true;
 					GetComponent<Collider2D>().enabled = false;
@@ -180,7 +178,7 @@ public class BuyButton : MonoBehaviour {
 				transform.parent.Find("block_screen").GetComponent<Collider2D>().enabled = false;
 				transform.parent.Find("block_screen").GetComponent<Renderer>().enabled = false;
 			};
-			_uptwit.Post(_cbup, share_name + "\n" + fb_link, _text);
+			_twit.Post(_cb_twit, share_name + "\n" + fb_link, _image);
 			break;
 		case "fb":
 			if (GameLevel.fb_done) break;
@@ -224,12 +222,10 @@ public class BuyButton : MonoBehaviour {
 	}
 
 	void OnApplicationFocus( bool _focusStatus ) {
-		bool _now = !_focusStatus;
-		unBlockScreen(_now);
+		unBlockScreen(!_focusStatus);
 	}
 	
 	void OnApplicationPause( bool _pauseStatus ) {
-		bool _now = _pauseStatus;
-		unBlockScreen(_now);
+		unBlockScreen(_pauseStatus);
 	}
 }

@@ -19,10 +19,10 @@ public class DarkMask : MonoBehaviour {
 		
 		// Multiplies the current scale, so each call compounds. Calling it twice scales by the
 		// factor squared.
-		Vector3 pos = transform.localScale;
-		pos.x *= scaleX;
-		pos.y *= scaleY;
-		transform.localScale = pos;
+		Vector3 scale = transform.localScale;
+		scale.x *= scaleX;
+		scale.y *= scaleY;
+		transform.localScale = scale;
 	}
 	
 	private void OnValidate(){

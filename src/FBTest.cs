@@ -59,11 +59,11 @@ public class FBTest : MonoBehaviour
         if (_res != null)
         {
             LogOutput(String.Concat("FBResult [ Texture=", _res.Texture, ", Text=", _res.Text, ", Error=", _res.Error, "]"));
-            var _text = Json.Deserialize(_res.Text) as Dictionary<string, object>;
+            var _response = Json.Deserialize(_res.Text) as Dictionary<string, object>;
 
             // A cancelled share dialog reports code 1, the same as a failed post. Code 0 means
             // success.
-            if (_text.ContainsKey("cancelled") && (bool)_text["cancelled"]){
+            if (_response.ContainsKey("cancelled") && (bool)_response["cancelled"]){
                 if (OnPostEvent != null)
                     OnPostEvent(1);
 

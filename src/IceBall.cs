@@ -20,30 +20,30 @@ public class IceBall : FireBall {
 		
 		if(_pers != null)
 		{
-			ParticleSystem nm = (GameObject.Instantiate(explosion_pref.gameObject, transform.position, explosion_pref.transform.rotation)
+			ParticleSystem explosion = (GameObject.Instantiate(explosion_pref.gameObject, transform.position, explosion_pref.transform.rotation)
 				as GameObject).GetComponent<ParticleSystem>();	
-			nm.transform.position = transform.position;
+			explosion.transform.position = transform.position;
 			
-			GameObject.Destroy(nm.gameObject, nm.duration + 2.0f);
+			GameObject.Destroy(explosion.gameObject, explosion.duration + 2.0f);
 			
 			// ATTACK
-			bool cf = shooter.combo_flag;
+			bool saved_combo_flag = shooter.combo_flag;
 			shooter.combo_flag = true;
 			shooter.mol_combo_max++;
 			shooter.mol_combo_st = shooter.mol_combo_max;
 			
-			SpinePersonWeapon sw = new SpinePersonWeapon();
-			sw.combo_pers1 = 0;
-			sw.combo_pers2 = 1;
-			sw.type = 1;
-			sw.combo_fx2 = attack_effect.gameObject;
-			sw.combo_dmg2 = freeze_time;
+			SpinePersonWeapon freeze_weapon = new SpinePersonWeapon();
+			freeze_weapon.combo_pers1 = 0;
+			freeze_weapon.combo_pers2 = 1;
+			freeze_weapon.type = 1;
+			freeze_weapon.combo_fx2 = attack_effect.gameObject;
+			freeze_weapon.combo_dmg2 = freeze_time;
 			
 			// The hit goes through the shooter's own endAttack with a one-off weapon that carries
-			// freeze_time. cnt is that weapon's index, so RemoveAt below drops exactly it.
-			int cnt = shooter.weapons.Count;
+			// freeze_time. weapon_index is that weapon's index, so RemoveAt below drops exactly it.
+			int weapon_index = shooter.weapons.Count;
 			
-			shooter.weapons.Add(sw);
+			shooter.weapons.Add(freeze_weapon);
 			
 			float pwr = shooter.fight_power;
 			float dmg = shooter.fight_damage;
@@ -68,11 +68,11 @@ public class IceBall : FireBall {
 			shooter.fight_damage = dmg;
 			shooter.attack_effect = eff;			
 			
-			sw.combo_fx2 = null;
+			freeze_weapon.combo_fx2 = null;
 			
 			shooter.mol_combo_max--;
-			shooter.weapons.RemoveAt(cnt);
-			shooter.combo_flag = cf;
+			shooter.weapons.RemoveAt(weapon_index);
+			shooter.combo_flag = saved_combo_flag;
 			
 			strikeEffect(_pers);
 		}

@@ -36,13 +36,13 @@ public class LayerAnimator : MonoBehaviour
 
 	private float screen_width;
 
-	private float screen_width_2;
+	private float half_screen_width;
 
 	private float min;
 
 	private float max;
 
-	private float diff_pos_x;
+	private float last_check_pos_x;
 
 	private float pos_x;
 
@@ -57,8 +57,8 @@ public class LayerAnimator : MonoBehaviour
 		// This assumes 100 pixels per world unit. 1920 px gives a width of 19.2, min -14.6 and max
 		// 24.2.
 		screen_width = camera.pixelWidth / 100.0f;
-		screen_width_2 = screen_width / 2.0f;
-		min = -screen_width_2 - 5.0f;
+		half_screen_width = screen_width / 2.0f;
+		min = -half_screen_width - 5.0f;
 		max = screen_width + 5.0f;
 		pos_x = transform.position.x;
 	}
@@ -72,7 +72,7 @@ public class LayerAnimator : MonoBehaviour
 
 		// Tiles are recycled only after the layer has moved more than check_interval since the
 		// last check, and at most one tile per check.
-		if (diff_pos_x - pos_x > check_interval)
+		if (last_check_pos_x - pos_x > check_interval)
 		{
 			// Смещение произошло в правую сторону
 			int last_id = game_objects.Count - 1;
@@ -90,18 +90,18 @@ public class LayerAnimator : MonoBehaviour
 				GameObject first_tile = game_objects[0];
 				TileData first_data = tiles[first_id];
 				Vector3 p = first_tile.transform.position;
-				p.x = float.Parse((((last_rx - first_data.pos.x + first_data.offsetX))).ToString("0.##"));
+				p.x = float.Parse((last_rx - first_data.pos.x + first_data.offsetX).ToString("0.##"));
 				first_tile.transform.position = p;
 
 				game_objects.RemoveAt(0);
 				game_objects_id.RemoveAt(0);
 
-				game_objects.Add(first_tile.gameObject);
+				game_objects.Add(first_tile);
 				game_objects_id.Add(first_id);
 			}
-			diff_pos_x = pos_x;
+			last_check_pos_x = pos_x;
 		}
-		else if (diff_pos_x - pos_x < -check_interval)
+		else if (last_check_pos_x - pos_x < -check_interval)
 		{
 			// Смещение произошло в левую сторону
 			int first_id = 0;
@@ -124,10 +124,10 @@ public class LayerAnimator : MonoBehaviour
 				game_objects.RemoveAt(last_id);
 				game_objects_id.RemoveAt(last_id);
 
-				game_objects.Insert(0, last_tile.gameObject);
+				game_objects.Insert(0, last_tile);
 				game_objects_id.Insert(0, last_tiles_id);
 			}
-			diff_pos_x = pos_x;
+			last_check_pos_x = pos_x;
 		}
 	}
 }

@@ -18,10 +18,10 @@ public class LevelStageData
 		this.end_event = 0;
 		this.activate_event = 0;
 		this.time_wait = 5.0f;
-		GamePersData gpd = new GamePersData();
-		gpd.time_wait = 0.0f;
+		GamePersData default_pers = new GamePersData();
+		default_pers.time_wait = 0.0f;
 		this.persons = new List<GamePersData>();
-		this.persons.Add(gpd);
+		this.persons.Add(default_pers);
 	}
 }
 
@@ -151,34 +151,34 @@ public class Levels : MonoBehaviour
 			while(true)
 			{
 				int j = persons_data.Count;
-				string pref1 = pref + "ps" + j + "_";
+				string pers_pref = pref + "ps" + j + "_";
 				// Each read falls back to the field's current value, so absent keys keep the
 				// constructor defaults, such as wait_event 5.
 				GamePersData pers_data = new GamePersData();
 				
-				config_data.getValue_IOS(out pers_data.time_wait, pref1 + "var2", float.NaN);
+				config_data.getValue_IOS(out pers_data.time_wait, pers_pref + "var2", float.NaN);
 				if(float.IsNaN(pers_data.time_wait)) break;
 				
 				// Событие до появления оппонента
-				config_data.getValue_IOS(out pers_data.wait_event, pref1 + "var1", pers_data.wait_event);
+				config_data.getValue_IOS(out pers_data.wait_event, pers_pref + "var1", pers_data.wait_event);
 				
 				// Время до возрождения оппонента
-				config_data.getValue_IOS(out pers_data.resp_wait, pref1 + "var3", pers_data.resp_wait);
+				config_data.getValue_IOS(out pers_data.resp_wait, pers_pref + "var3", pers_data.resp_wait);
 				
 				// Награда за оппонента
-				config_data.getValue_IOS(out pers_data.moneys, pref1 + "var5", pers_data.moneys);
+				config_data.getValue_IOS(out pers_data.moneys, pers_pref + "var5", pers_data.moneys);
 				
 				// Завершающее событие для оппонента
-				config_data.getValue_IOS(out pers_data.end_event, pref1 + "var6", pers_data.end_event);
+				config_data.getValue_IOS(out pers_data.end_event, pers_pref + "var6", pers_data.end_event);
 				
 				// Время до удаления оппонента
-				config_data.getValue_IOS(out pers_data.destroy_wait, pref1 + "var8", pers_data.destroy_wait);
+				config_data.getValue_IOS(out pers_data.destroy_wait, pers_pref + "var8", pers_data.destroy_wait);
 				
 				// Событие разрешения спавна оппонента
-				config_data.getValue_IOS(out pers_data.available_event, pref1 + "var9", pers_data.available_event);
+				config_data.getValue_IOS(out pers_data.available_event, pers_pref + "var9", pers_data.available_event);
 				
 				// Имя настройки оппонента
-				config_data.getValue_IOS(out pers_data.asset_name, pref1 + "var10", pers_data.asset_name);				
+				config_data.getValue_IOS(out pers_data.asset_name, pers_pref + "var10", pers_data.asset_name);				
 				
 				persons_data.Add(pers_data);
 			}

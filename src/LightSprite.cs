@@ -137,7 +137,7 @@ public class LightSprite : MonoBehaviour
 				return;
 			}
 			int cnt = activeLights.Count;
-			float oatt = 1.0f;
+			float overlap_attenuation = 1.0f;
 			LightSprite me = this;
 			for(var i=0;i<cnt;i++)
 			{
@@ -153,16 +153,16 @@ public class LightSprite : MonoBehaviour
 						// Each neighbour can at most halve the light. Two neighbours at 0.6 give
 						// 0.36.
 						if(distance_test < 0.5f) distance_test = 0.5f;
-						oatt *= distance_test;
+						overlap_attenuation *= distance_test;
 					}
 				}
 			}
 			
-			if(oatt < 1.0f)
+			if(overlap_attenuation < 1.0f)
 			{
-				if(me.attenuation != oatt)
+				if(me.attenuation != overlap_attenuation)
 				{
-					me.attenuation = oatt;
+					me.attenuation = overlap_attenuation;
 					me.setAlpha();
 				}
 			}
@@ -202,7 +202,7 @@ public class LightSprite : MonoBehaviour
 		int cnt = activeLights.Count;
 		for(var i=0;i<cnt;i++)
 		{
-			float oatt = 1.0f;
+			float overlap_attenuation = 1.0f;
 			LightSprite me = activeLights[i];
 			if(me.ignor_overlay)
 			{
@@ -221,14 +221,14 @@ public class LightSprite : MonoBehaviour
 					float distance_test = Vector3.Distance(me.transform.position, base_light.transform.position);
 					distance_test = distance_test / ((me.width + base_light.width) / 200) / base_light.attenuation;
 					distance_test = distance_test > 1.0f ? 1.0f : (distance_test < 0.5f ? 0.5f : distance_test);
-					oatt *= distance_test;
+					overlap_attenuation *= distance_test;
 				}
 			}
-			if(oatt < 1.0f)
+			if(overlap_attenuation < 1.0f)
 			{
-				if(me.attenuation != oatt)
+				if(me.attenuation != overlap_attenuation)
 				{
-					me.attenuation = oatt;
+					me.attenuation = overlap_attenuation;
 					me.setAlpha();
 				}
 			}

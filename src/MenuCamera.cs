@@ -16,14 +16,14 @@ public class MenuCamera : MonoBehaviour {
 	
 	public GameObject flash_light;
 	private Vector3 flash_light_scale;
-	private Vector3 flash_light_scale1;
+	private Vector3 flash_light_target_scale;
 	[Range(0.01f, 0.99f)]
 	public float flash_light_step = 0.05f;
 	public float flash_light_min = 0.9f;
 	public float flash_light_max = 1.2f;
 	public float anim_speed = 1f;
 	
-	private float flash_light_st = 1f;
+	private float flash_light_dir = 1f;
 	private float flash_light_rand = 1f;
 	
 	public float player_speed = 4f;
@@ -130,30 +130,30 @@ public class MenuCamera : MonoBehaviour {
 		if(Application.isPlaying) {
 			// Picks a new scale target only when a direction is pending: positive grows to
 			// 1.01..max, negative shrinks to min..0.99.
-			if(flash_light_st!=0) {
-				if(flash_light_st>0) {
+			if(flash_light_dir!=0) {
+				if(flash_light_dir>0) {
 					flash_light_rand = Random.Range(1.01f, flash_light_max);
-					flash_light_scale1 = flash_light_scale*flash_light_rand;
+					flash_light_target_scale = flash_light_scale*flash_light_rand;
 				} else {	
 					flash_light_rand = Random.Range(flash_light_min, 0.99f);
-					flash_light_scale1 = flash_light_scale*flash_light_rand;
+					flash_light_target_scale = flash_light_scale*flash_light_rand;
 				}
 				
-				flash_light_st = 0;
+				flash_light_dir = 0;
 			}
 			
 			flash_light.transform.localScale =
-				Vector3.Lerp(flash_light.transform.localScale, flash_light_scale1, flash_light_step);
+				Vector3.Lerp(flash_light.transform.localScale, flash_light_target_scale, flash_light_step);
 			
 			// Once close to the target, flips direction so the flash light pulses alternately
 			// above and below its base scale.
-			if(Vector3.Distance(flash_light.transform.localScale, flash_light_scale1)<flash_light_step) {
-				flash_light_st = -flash_light_st;
+			if(Vector3.Distance(flash_light.transform.localScale, flash_light_target_scale)<flash_light_step) {
+				flash_light_dir = -flash_light_dir;
 				
 				if(flash_light_rand>1) {
-					flash_light_st = -1;
+					flash_light_dir = -1;
 				} else {
-					flash_light_st = 1;
+					flash_light_dir = 1;
 				}
 				
 			}
@@ -217,8 +217,7 @@ public class MenuCamera : MonoBehaviour {
 		// No options window while the buy window holds the pause.
 		if(TimePause.getPauseFromID("showBuyWindow")) return;
 		
-		Object _window_res = Resources.Load("OptWindow");
-		GameObject _res_gmobj = _window_res as GameObject;
+		GameObject _res_gmobj = Resources.Load("OptWindow") as GameObject;
 		
 		GameObject _window = optWindow = 
 			Instantiate(_res_gmobj, _res_gmobj.transform.position, _res_gmobj.transform.rotation) 
@@ -245,8 +244,7 @@ public class MenuCamera : MonoBehaviour {
 		
 		if(optWindow == null) return;
 		
-		GameObject _window = optWindow;
-		Destroy(_window);
+		Destroy(optWindow);
 		optWindow = null;
 		
 		TimePause.setPauseOFF("optWindow");

@@ -55,10 +55,10 @@ public class OptScrollButton : MonoBehaviour {
 
     void Update() {
         if(touch_id >= 0) {
-            Vector3 hud_a = transform.position;
+            Vector3 touch_point = transform.position;
             // Only the touch's world x is used, converted into this slider's local space.
-            hud_a.x = last_touch.world_point.x;
-            Vector3 pos = transform.InverseTransformPoint(hud_a);
+            touch_point.x = last_touch.world_point.x;
+            Vector3 pos = transform.InverseTransformPoint(touch_point);
             pos.z = btn.localPosition.z;
             pos.y = btn.localPosition.y;
 

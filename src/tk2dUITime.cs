@@ -27,7 +27,7 @@ public static class tk2dUITime
 		{
 			// When paused, use real elapsed time, capped at 1/15 s so a long stall cannot jump
 			// animations.
-			_deltaTime = Mathf.Min(1f / 15f, (float)((double)realtimeSinceStartup - lastRealTime));
+			_deltaTime = Mathf.Min(1f / 15f, (float)(realtimeSinceStartup - lastRealTime));
 		}
 		else
 		{
