@@ -80,25 +80,25 @@ namespace Syletix.Controllers {
 			last_touches.Clear();
 			
 			int _all_touch_count = Input.touchCount;
-			for (int _touch_count = 0; _touch_count < _all_touch_count; _touch_count++) {
+			for (int _touch_index = 0; _touch_index < _all_touch_count; _touch_index++) {
 				
-				Touch _touch = Input.GetTouch(_touch_count);
+				Touch _touch = Input.GetTouch(_touch_index);
 				int _fingerId = _touch.fingerId;
 				
 				if(_all_ended_touches.ContainsKey(_fingerId)) _all_ended_touches.Remove(_fingerId);
 				
 				last_touches.Add(_fingerId, _touch);
 
-				bool _touch2d = true;
+				bool _try3d = true;
 
 				if(anable2D) {
 					// A 2D hit consumes the touch, so 3D raycasting runs only when nothing 2D was
 					// hit.
-					_touch2d = !touch2d(_touch.phase, _touch, _touch_count, _fingerId, _touch.position);
+					_try3d = !touch2d(_touch.phase, _touch, _touch_index, _fingerId, _touch.position);
 				}
 
-				if(anable3D && _touch2d) {
-					touch3d(_touch.phase, _touch, _touch_count, _fingerId, _touch.position);
+				if(anable3D && _try3d) {
+					touch3d(_touch.phase, _touch, _touch_index, _fingerId, _touch.position);
 				}
 				
 			}
@@ -124,13 +124,13 @@ namespace Syletix.Controllers {
 					
 					last_touches.Add(_fingerId, _touch);
 
-					bool _touch2d = true;
+					bool _try3d = true;
 					
 					if(anable2D) {
-						_touch2d = !touch2d(_mouse_event, _touch, 0, _fingerId, Input.mousePosition);
+						_try3d = !touch2d(_mouse_event, _touch, 0, _fingerId, Input.mousePosition);
 					}
 					
-					if(anable3D && _touch2d) {
+					if(anable3D && _try3d) {
 						touch3d(_mouse_event, _touch, 0, _fingerId, Input.mousePosition);
 					}
 						
@@ -145,18 +145,18 @@ namespace Syletix.Controllers {
 				int _fingerId = _ended.Key;
 				GameObject _started = started[_fingerId];
 				
-				TouchData _touch = new TouchData(_fingerId);
+				TouchData _touch_data = new TouchData(_fingerId);
 				
 				if(_started != null) {
-					_started.SendMessage(ON_LEAVE, _touch, SendMessageOptions.DontRequireReceiver);
+					_started.SendMessage(ON_LEAVE, _touch_data, SendMessageOptions.DontRequireReceiver);
 					
 					started[_fingerId] = null;
 					overed[_fingerId] = null;
 				}
 
 				if(anable2D) {
-					_touch.is_2d = true;
-					dispatchToListener(listeners2d, _fingerId, _touch);
+					_touch_data.is_2d = true;
+					dispatchToListener(listeners2d, _fingerId, _touch_data);
 				}
 				
 				if(anable3D) {
@@ -167,23 +167,19 @@ namespace Syletix.Controllers {
 		}
 
 		public void add2DListener(GameObject _listener, int _touchId) {
-			List<GameObject> _listeners = listeners2d[_touchId];
-			_listeners.Add(_listener);
+			listeners2d[_touchId].Add(_listener);
 		}
 
 		public void remove2DListener(GameObject _listener, int _touchId) {
-			List<GameObject> _listeners = listeners2d[_touchId];
-			_listeners.Remove(_listener);
+			listeners2d[_touchId].Remove(_listener);
 		}
 
 		public void add3DListener(GameObject _listener, int _touchId) {
-			List<GameObject> _listeners = listeners3d[_touchId];
-			_listeners.Add(_listener);
+			listeners3d[_touchId].Add(_listener);
 		}
 		
 		public void remove3DListener(GameObject _listener, int _touchId) {
-			List<GameObject> _listeners = listeners3d[_touchId];
-			_listeners.Remove(_listener);
+			listeners3d[_touchId].Remove(_listener);
 		}
 
 		/// <summary>
@@ -203,7 +199,7 @@ namespace Syletix.Controllers {
 		}
 
 		private bool touch3d(TouchPhase _phase, Touch _touch, 
-		                  int _count, int _fingerId, Vector2 _position) {
+		                  int _touch_index, int _fingerId, Vector2 _position) {
 
 			RaycastHit _hit;
 			Ray _ray = current_camera.ScreenPointToRay(_position);
@@ -222,22 +218,22 @@ namespace Syletix.Controllers {
 			
 			GameObject _overed = overed[_fingerId];
 			
-			TouchData _touch_data1 = new TouchData(null, _phase, 
+			TouchData _miss_data = new TouchData(null, _phase, 
 			                                       _touch, _position, _fingerId, _ray, _hit);
 			
 			if(_overed!=null) {
-				_overed.SendMessage(ON_OUT, _touch_data1, SendMessageOptions.DontRequireReceiver);
+				_overed.SendMessage(ON_OUT, _miss_data, SendMessageOptions.DontRequireReceiver);
 
 				overed[_fingerId] = null;
 			}
 
-			dispatchToListener(listeners3d, _fingerId, _touch_data1);
+			dispatchToListener(listeners3d, _fingerId, _miss_data);
 
 			return false; 
 		}
 
 		private bool touch2d(TouchPhase _phase, Touch _touch, 
-		                  int _count, int _fingerId, Vector2 _position) {
+		                  int _touch_index, int _fingerId, Vector2 _position) {
 
 			Vector3 _pos3 = current_camera.ScreenToWorldPoint(new Vector3(_position.x, _position.y, 0));
 			Vector2 _point = new Vector2(_pos3.x, _pos3.y);
@@ -257,16 +253,16 @@ namespace Syletix.Controllers {
 			
 			GameObject _overed = overed[_fingerId];
 			
-			TouchData _touch_data1 = new TouchData(null, _phase, 
+			TouchData _miss_data = new TouchData(null, _phase, 
 			                                       _touch, _position, _fingerId, _point);
 			
 			if(_overed!=null) {
-				_overed.SendMessage(ON_OUT, _touch_data1, SendMessageOptions.DontRequireReceiver);
+				_overed.SendMessage(ON_OUT, _miss_data, SendMessageOptions.DontRequireReceiver);
 				
 				overed[_fingerId] = null;
 			}
 			
-			dispatchToListener(listeners2d, _fingerId, _touch_data1);
+			dispatchToListener(listeners2d, _fingerId, _miss_data);
 			
 			return false; 
 		}

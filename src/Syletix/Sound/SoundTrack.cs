@@ -31,23 +31,23 @@ namespace Syletix.Sound
 		private float played = 0f;
 		private bool playing = false;
 
-		public static SoundTrack PlaySound(AudioClip _clip, RefValue<float> _ref_volume, float _pitch = 1, float _loop = 0, float _time = 0)
+		public static SoundTrack PlaySound(AudioClip _clip, RefValue<float> _ref_volume, float _pitch = 1, float _loop = 0, float _max_time = 0)
 		{
-			SoundTrack _track = PlaySound(_clip, 1f, _pitch, _loop, _time);
+			SoundTrack _track = PlaySound(_clip, 1f, _pitch, _loop, _max_time);
 			_track.refVolume = _ref_volume;
 			_track.applyVolume();
 			return _track;
 		}
 
-		public static SoundTrack PlaySound(AudioClip _clip, float _volume, float _pitch = 1, float _loop = 0, float _time = 0)
+		public static SoundTrack PlaySound(AudioClip _clip, float _volume, float _pitch = 1, float _loop = 0, float _max_time = 0)
 		{
-			GameObject _obj = new GameObject("SoundTrack");
-			SoundTrack _track = _obj.AddComponent<SoundTrack>();
-			_track.source = _obj.AddComponent<AudioSource>();
+			GameObject _track_object = new GameObject("SoundTrack");
+			SoundTrack _track = _track_object.AddComponent<SoundTrack>();
+			_track.source = _track_object.AddComponent<AudioSource>();
 			_track.volume = _volume;
 			_track.pitch = _pitch;
 			_track.loop = _loop;
-			_track.max_time = _time;
+			_track.max_time = _max_time;
 
 			_track.source.clip = _clip;
 			_track.source.pitch = _pitch;

@@ -89,16 +89,16 @@ namespace Syletix.Text
 			// font texture.
 			mTextMesh.renderer.material = mTextMesh.font.material;
 		}
-		public void copyFrom(TextAreaMesh _object)
+		public void copyFrom(TextAreaMesh _source)
 		{
-			copyFromTextMesh(_object.GetComponent<TextMesh>());
-			fieldWidth = _object.fieldWidth;
-			fieldHeight = _object.fieldHeight;
-			colliderType = _object.colliderType;
-			colliderRectType = _object.colliderRectType;
+			copyFromTextMesh(_source.GetComponent<TextMesh>());
+			fieldWidth = _source.fieldWidth;
+			fieldHeight = _source.fieldHeight;
+			colliderType = _source.colliderType;
+			colliderRectType = _source.colliderRectType;
 			// The field, not the setter: it would clamp to this area's old maximum before layout.
-			_scrollLine = _object.scrollLine;
-			text = _object.text;
+			_scrollLine = _source.scrollLine;
+			text = _source.text;
 			updateTextArea();
 		}
 
@@ -385,9 +385,9 @@ namespace Syletix.Text
 				if(_scrollLine > _maxScrollLine) {
 					_scrollLine = _maxScrollLine;
 				}
-				string[] temp = new string[n];
-				System.Array.Copy(process, _scrollLine, temp, 0, n);
-				_displayed_text = string.Join("\n", temp);
+				string[] window = new string[n];
+				System.Array.Copy(process, _scrollLine, window, 0, n);
+				_displayed_text = string.Join("\n", window);
 				mTextMesh.text = _displayed_text;
 			} else {
 				// Everything fits: show all of it and drop the newline wrapLine appended.
@@ -437,89 +437,86 @@ namespace Syletix.Text
 		/// would exceed fieldWidth. A word wider than the field is split by inserting a space into
 		/// the character list and rescanning.
 		/// </summary>
-		private void wrapLine(string _s, int _line_num)
+		private void wrapLine(string _line, int _line_num)
 		{
 			char c;
-			System.Collections.Generic.List<char> list = new System.Collections.Generic.List<char>(_s.ToCharArray());
-			string last_displayed_word = mTextMesh.text;
+			System.Collections.Generic.List<char> list = new System.Collections.Generic.List<char>(_line.ToCharArray());
+			string laid_out_text = mTextMesh.text;
 			string temp_word = mTextMesh.text;
-            string s2 = string.Empty;
-			string s2b = string.Empty;
+            string word = string.Empty;
 			int i = 0;
-			int j = 0;
+			int last_word_end = 0;
             int n = list.Count;
-			for(int j2 = 0; j2 < n; j2++) {
-				c = list[j2];
-				s2b = c.ToString();
-				s2 += s2b;
+			for(int char_index = 0; char_index < n; char_index++) {
+				c = list[char_index];
+				word += c.ToString();
                 // A word ends at a space or at the line's last character; the space stays part of
                 // the word.
-                if(c == ' ' || j2 == n-1) {
+                if(c == ' ' || char_index == n-1) {
                     if(i == 0) {
 						// Measures the word alone to see whether it must be split.
-						mTextMesh.text = s2;
+						mTextMesh.text = word;
 						calcCurrentSize();
                         if(_textWidth > _fieldWidth) {
 							temp_word = string.Empty;
-							char[] list2 = s2.ToCharArray();
-							s2 = string.Empty;
-							char c2;
-							int n2 = list2.Length;
-							for(int j3 = 0; j3 < n2; j3++) {
-								c2 = list2[j3];
-								s2b = c2.ToString();
-								temp_word += s2b;
+							char[] word_chars = word.ToCharArray();
+							word = string.Empty;
+							char word_char;
+							int word_length = word_chars.Length;
+							for(int word_index = 0; word_index < word_length; word_index++) {
+								word_char = word_chars[word_index];
+								temp_word += word_char.ToString();
 								mTextMesh.text = temp_word;
 								calcCurrentSize();
 								if(_textWidth > _fieldWidth) {
 									// Not even one character fits, so the field is widened to it
 									// and the redraw restarts.
-									if(j3 < 1) {
+									if(word_index < 1) {
 										fieldWidth = _textWidth;
 										re_draw = true;
 										test_limited = true;
 										return;
 									} else {
 										// Inserts a space before the first overflowing character,
-										// making the part that fits its own word. j2 rewinds so
+										// making the part that fits its own word. char_index rewinds so
 										// the scan resumes at the word's start.
-										if(j > 0) {
-											list.Insert(j + j3 + 1, ' ');
-											j2 = j;
+										if(last_word_end > 0) {
+											list.Insert(last_word_end + word_index + 1, ' ');
+											char_index = last_word_end;
 										} else {
-											list.Insert(j + j3, ' ');
-											j2 = j - 1;
+											list.Insert(last_word_end + word_index, ' ');
+											char_index = last_word_end - 1;
 										}
                                         n = list.Count;
 										break;
 									}
 								}
 							}
-							// s2 was emptied, so the rescanned characters rebuild the word.
+							// word was emptied, so the rescanned characters rebuild the word.
 							continue;
                         }
                     }
-                    mTextMesh.text = last_displayed_word + s2;
+                    mTextMesh.text = laid_out_text + word;
                     calcCurrentSize();
                     i ++;
                     // The word does not fit after the current text, so it moves to a new line.
                     if(_textWidth > _fieldWidth) {
-                        if(last_displayed_word.Length > 0) {
-                            mTextMesh.text = last_displayed_word + "\n" + s2;
+                        if(laid_out_text.Length > 0) {
+                            mTextMesh.text = laid_out_text + "\n" + word;
                         } else {
-                            mTextMesh.text = s2;
+                            mTextMesh.text = word;
                         }
                         calcCurrentSize();
 						// On the first height overflow, keeps the text that still fit as the
 						// visible window.
 						if(_textHeight > _fieldHeight && _displayed_text.Length == 0) {
-							_displayed_text = last_displayed_word;
+							_displayed_text = laid_out_text;
 						}
                     }
-                    last_displayed_word = mTextMesh.text;
-					j = j2;
+                    laid_out_text = mTextMesh.text;
+					last_word_end = char_index;
 					i = 0;
-					s2 = string.Empty;
+					word = string.Empty;
                 }
 			}
 			temp_word = mTextMesh.text;
@@ -634,7 +631,7 @@ namespace Syletix.Text
                 Vector3 D = new Vector3(B.x, A.y - field_height, A.z);
                 Vector3 E = new Vector3(A.x, D.y, A.z);
                 poly.pathCount = 1;
-                poly.points = new[] { (Vector2) new Vector3(A.x, A.y), (Vector2) new Vector3(B.x, B.y), (Vector2) new Vector3(D.x, D.y), (Vector2) new Vector3(E.x, E.y) };
+                poly.points = new[] { new Vector2(A.x, A.y), new Vector2(B.x, B.y), new Vector2(D.x, D.y), new Vector2(E.x, E.y) };
             }
         }
 	}

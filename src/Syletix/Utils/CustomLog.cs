@@ -61,10 +61,10 @@ namespace Syletix.Utils
             // LOG FUNCTION EXAMPLE!!!
             Log state_log = delegate(string logString, string stackTrace, LogType type) {
                 GameObject state_console = new GameObject("[EXAMPLE!] CustomLog");
-                TextMesh te = state_console.AddComponent<TextMesh>();
-                te.font = Resources.GetBuiltinResource(typeof(Font), "Arial.ttf") as Font;
-                te.renderer.material = te.font.material;
-                te.text = logString;
+                TextMesh text_mesh = state_console.AddComponent<TextMesh>();
+                text_mesh.font = Resources.GetBuiltinResource(typeof(Font), "Arial.ttf") as Font;
+                text_mesh.renderer.material = text_mesh.font.material;
+                text_mesh.text = logString;
             };
             instance.addLog(state_log);
             Debug.Log("CustomLog Test!");

@@ -65,9 +65,9 @@ namespace Syletix.Utils
 		}
 		public static	bool	changePauseState(string _pause_id = "default", bool _with_sounds = true)
 		{
-			bool stat = !getPauseFromID(_pause_id);
-			setPause(stat, _pause_id, _with_sounds);
-			return stat;
+			bool paused = !getPauseFromID(_pause_id);
+			setPause(paused, _pause_id, _with_sounds);
+			return paused;
 		}
 		public static	void	setPause(bool _pause, string _pause_id = "default", bool _with_sounds = true)
 		{
@@ -97,14 +97,14 @@ namespace Syletix.Utils
 			if(!pause_ids.ContainsKey(_pause_id)) {
 				return;
 			}
-			bool sound_pair = pause_ids[_pause_id];
+			bool paused_sounds = pause_ids[_pause_id];
 			pause_ids.Remove(_pause_id);
 			if(pause_ids.Count == 0) {
 				Time.timeScale = game_time_scale;
 			}
 			// Sound resumes only when no remaining pause also holds it. For example, with "menu"
 			// and "tutorial" both pausing sound, releasing "menu" keeps audio paused.
-			if(sound_pair && !dontChangeSoundPauseState) {
+			if(paused_sounds && !dontChangeSoundPauseState) {
 				foreach(KeyValuePair<string, bool> kvp in pause_ids) {
 					if(kvp.Value) {
 						return;

@@ -57,11 +57,11 @@ namespace Syletix.Utils.Serializable
 
 		public void Add(Key key, Value value)
 		{
-            int j = _keys.Count;
+            int index = _keys.Count;
 			data.Add(key, value);
 			_keys.Add(key);
 			_values.Add(value);
-			finder.Add(key, j);
+			finder.Add(key, index);
 		}
 
 		public bool ContainsKey(Key key)
