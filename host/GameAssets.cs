@@ -164,7 +164,7 @@ namespace Host
 			Sprite(block, 10.24f, 7.68f).enabled = false;
 			Box(block, 10.24f, 7.68f).enabled = false;
 			string[] packs = { "buy30", "buy45", "buy60" };
-			for(int i = 0; i < 3; i++)
+			for(int i = 0; i < packs.Length; i++)
 			{
 				BuyButton b = Button<BuyButton>(buy, packs[i], -3f + 3f * i, 0.5f, 2f, 1.2f);
 				Child(b.gameObject, "BuyUtil", 0f, 0f, 0f).AddComponent<BuyUtil>();
@@ -458,7 +458,7 @@ namespace Host
 
 			// The prize box: a "bone_icon" bone with one image slot per PrizeBoxTypes name.
 			string[] icons = System.Enum.GetNames(typeof(PrizeBoxTypes));
-			SpinePerson box = MakePerson("prize_box", 1, 1f, "bone_icon", icons);
+			SpinePerson box = MakePerson("prize_box", (int)BotLogic.BotType.Prize, 1f, "bone_icon", icons);
 			box.init_sound = clips["prize"];
 			Prefab("persons/prize_box", box.gameObject);
 			Res("prize_box", box);
@@ -486,7 +486,7 @@ namespace Host
 			p.attack_effect = hit;
 			p.walk_sound = clips["step"];
 			p.walk_snd_time = 0.4f;
-			for(int i = 0; i < 10; i++)
+			for(int i = 0; i < weapon_names.Length; i++)
 			{
 				SpinePersonWeapon w = new SpinePersonWeapon();
 				w.type = i < 5 ? 0 : 1;

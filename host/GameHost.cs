@@ -69,8 +69,8 @@ namespace Host
 
 		public static string Execute(string commandLine)
 		{
-			string[] a = commandLine.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-			if(a.Length == 0)
+			string[] words = commandLine.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if(words.Length == 0)
 			{
 				return string.Empty;
 			}
@@ -78,7 +78,7 @@ namespace Host
 			string result;
 			try
 			{
-				result = Run(a);
+				result = Run(words);
 			}
 			catch(Exception e)
 			{
@@ -97,17 +97,17 @@ namespace Host
 			return sb.ToString();
 		}
 
-		static string Run(string[] a)
+		static string Run(string[] words)
 		{
-			string name = a.Length > 1 ? a[1] : null;
-			switch(a[0])
+			string name = words.Length > 1 ? words[1] : null;
+			switch(words[0])
 			{
 				case "frames":
-					EngineHost.RunFrames(int.Parse(a[1], CultureInfo.InvariantCulture));
-					return "ran " + a[1] + " frames" + Clock();
+					EngineHost.RunFrames(int.Parse(words[1], CultureInfo.InvariantCulture));
+					return "ran " + words[1] + " frames" + Clock();
 				case "seconds":
-					EngineHost.RunSeconds(float.Parse(a[1], CultureInfo.InvariantCulture));
-					return "ran " + a[1] + " s" + Clock();
+					EngineHost.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+					return "ran " + words[1] + " s" + Clock();
 				case "tap":
 					return Tap(name);
 				case "press":
@@ -115,7 +115,7 @@ namespace Host
 				case "release":
 					return Release(name);
 				case "drag":
-					return Drag(name, float.Parse(a[2], CultureInfo.InvariantCulture));
+					return Drag(name, float.Parse(words[2], CultureInfo.InvariantCulture));
 				case "show":
 					return Show();
 				case "quit":

@@ -8,7 +8,7 @@ namespace Spine
 	/// <code>
 	/// SkeletonData data	= new SkeletonData();
 	/// BoneData root		= new BoneData("root", null);
-	/// BoneData sword		= new BoneData("sword_r", root) { x = 0.3f, y = 1f, rotation = 90 };
+	/// BoneData sword		= new BoneData("sword_r", root) { x = 0.3f, y = 1f };
 	/// data.Bones.Add(root); data.Bones.Add(sword);
 	/// data.Slots.Add(new SlotData("sword1", sword));	// slot index 0
 	/// Skin skin			= new Skin("default");

@@ -45,7 +45,7 @@ public class BattleTests
 
 	static List<SpinePerson> enemies()
 	{
-		return GameLevel.battle_objects.Select(g => g.GetComponent<SpinePerson>()).Where(p => p != null && p.game_group != 1).ToList();
+		return GameLevel.battle_objects.Select(g => g.GetComponent<SpinePerson>()).Where(p => p != null && p.game_group != (int)BotGroups.player).ToList();
 	}
 
 	static Material cd(string _button)

@@ -15,14 +15,12 @@ public class ComponentTests
 	static void fresh()
 	{
 		TimePause.resetAllPauses();
-		EngineHost.FixedStep = 1f / 60f;
 		EngineHost.Reset();
 		EngineHost.Step();
 	}
 
 	static string boot()
 	{
-		EngineHost.FixedStep = 1f / 60f;
 		Play.Boot();
 		GameLevel.level = 1;
 		GameLevel.level_done = false;
@@ -61,10 +59,11 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void TextAreaJobWrapsScrollsFitsAndShowsHudTexts()
+	public void TextAreaWrapsScrollsFitsAndShowsHudTexts()
 	{
 		string show = boot();
 		Assert.Contains("texts: tk2dCamera/timer_bg/dmnds_tf \"" + (int)GameLevel.diamonds + "\"", show);
+		fresh();
 		string run = Example.Run();
 		Assert.Contains("wrapped to 3 lines shown of 5 (max scroll 2): \"A hero runs through waves |of enemies with sword and |hammer, opens prize boxes \"", run);
 		Assert.Contains("scrolled to line 2: \"hammer, opens prize boxes |and gathers gems for the |next level.\"; collider (0.00,0.00)..(2.00,-0.48)", run);
@@ -83,7 +82,7 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void LightGroundAndMaskJobInTheLevelAndExample()
+	public void LightGroundAndMaskInTheLevelAndExample()
 	{
 		boot();
 		Play.Do("tap MenuPlay");
@@ -110,6 +109,7 @@ public class ComponentTests
 		float alpha = ball.light_sprite.light_alpha;
 		Play.Do("frames 5");
 		Assert.True(ball.light_sprite.light_alpha < alpha * 0.8f);
+		fresh();
 		string run = Example.Run();
 		Assert.Contains("LightSprite overlap: attenuation 0.50 and 0.60", run);
 		Assert.Contains("XScaleModifayer 10% of 1280 px: scale x 0.341, width 128.0 px", run);
@@ -119,8 +119,9 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void UtilitiesJobInTheExampleAndShowOpt()
+	public void UtilitiesInTheExampleAndShowOpt()
 	{
+		fresh();
 		string run = Example.Run();
 		Assert.Contains("TimePause off after gameTimeScale 0.5: timeScale 0.5, any pause False", run);
 		Assert.Contains("tk2dUITime deltaTime paused 0.0500, running 0.0167", run);

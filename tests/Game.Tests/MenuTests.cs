@@ -9,7 +9,6 @@ public class MenuTests
 	// Boots with this progress saved, as a returning player would.
 	static string boot(int _level, bool _done, double _gems)
 	{
-		EngineHost.FixedStep = 1f / 60f;
 		string _dir = Play.Boot();
 		GameLevel.level = _level;
 		GameLevel.level_done = _done;
@@ -214,7 +213,7 @@ public class MenuTests
 		Play.Do("seconds 5");
 		GameLevel.showLevelDone();
 		// The level clip passes its end during the fade-out: the outro still loads.
-		LevelMusic _music = UnityEngine.Object.FindObjectOfType<LevelMusic>();
+		LevelMusic _music = music();
 		_music.now_music.setTimePosition(_music.now_clip.length - 0.5f);
 		Assert.Contains("scene changed: game_level -> outro", Play.Do("tap play_next") + Play.Do("seconds 3"));
 		_show = Play.Do("seconds 1") + Play.Do("show");

@@ -318,7 +318,7 @@ public class ProgressTests
 	{
 		string[] _packs = { "buy30", "buy45", "buy60" };
 		int[] _gems = { 20, 45, 100 };
-		for (int _i = 0; _i < 3; _i++)
+		for (int _i = 0; _i < _packs.Length; _i++)
 		{
 			boot(2, 0);
 			AdBanner.shown = true;
