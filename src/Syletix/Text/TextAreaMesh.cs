@@ -478,8 +478,8 @@ namespace Syletix.Text
 										return;
 									} else {
 										// Inserts a space before the first overflowing character,
-										// making the part that fits its own word. char_index rewinds so
-										// the scan resumes at the word's start.
+										// making the part that fits its own word. char_index rewinds
+										// so the scan resumes at the word's start.
 										if(last_word_end > 0) {
 											list.Insert(last_word_end + word_index + 1, ' ');
 											char_index = last_word_end;
